@@ -1,0 +1,166 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+/// <summary>
+/// Sends each request as a JSON POST to endpoint/controller/action and reads back {"code": n, "result": ...}.
+/// A finished request waits until NetworkHandler.updateDispose(), called every frame, runs its callback.
+/// </summary>
+public class Client
+{
+    public static string endpoint = String.Empty;
+
+    public static bool isManage { get; private set; }
+
+    private static Action<NetworkHandler> exceptionHandler;
+
+    private static readonly HttpClient http = new HttpClient() { Timeout = Timeout.InfiniteTimeSpan };
+
+    public static void setManageFlag()
+    {
+        isManage = true;
+    }
+
+    /// <summary>
+    /// Receives every request that failed in transport (refused, timed out, unreadable) and has no
+    /// exception callback of its own.
+    /// </summary>
+    public static void registExceptionHandler(Action<NetworkHandler> handler)
+    {
+        exceptionHandler = handler;
+    }
+
+    public NetworkHandler request(Action<NetworkHandler> callback, Action<NetworkHandler> exceptionCallback, bool flag, string controller, string action, Hashtable param, float timeOut)
+    {
+        var handle = new NetworkHandler(new Request(callback, exceptionCallback, flag, controller, action, param));
+        handle.send(timeOut);
+        return handle;
+    }
+
+    public static class RESULT_CODES
+    {
+        public enum NETWORK
+        {
+            FAILED = -1,
+            TIMEOUT = -2,
+            BAD_RESPONSE = -3,
+        }
+    }
+
+    public class Request
+    {
+        public Action<NetworkHandler> callback { get; private set; }
+        public Action<NetworkHandler> exceptionCallback { get; private set; }
+        public bool flag { get; private set; }
+        public string controller { get; private set; }
+        public string action { get; private set; }
+        public Hashtable param { get; private set; }
+
+        public Request(Action<NetworkHandler> callback, Action<NetworkHandler> exceptionCallback, bool flag, string controller, string action, Hashtable param)
+        {
+            this.callback = callback;
+            this.exceptionCallback = exceptionCallback;
+            this.flag = flag;
+            this.controller = controller;
+            this.action = action;
+            this.param = param;
+        }
+    }
+
+    public class Response
+    {
+        public int code { get; set; }
+        public object result { get; set; }
+    }
+
+    public class NetworkHandler
+    {
+        private static readonly ConcurrentQueue<NetworkHandler> finished = new ConcurrentQueue<NetworkHandler>();
+
+        public Request request { get; private set; }
+        public Response response { get; private set; }
+        public int code { get { return response == null ? 0 : response.code; } }
+        public bool isSucceed { get { return isDone && code == 0; } }
+        public bool isDone { get; private set; }
+        public bool isException { get; private set; }
+
+        public NetworkHandler(Request request)
+        {
+            this.request = request;
+        }
+
+        /// <summary>
+        /// Runs the callbacks of the requests that finished since the last call, on the calling thread.
+        /// </summary>
+        public static void updateDispose()
+        {
+            NetworkHandler handle;
+            while (finished.TryDequeue(out handle))
+            {
+                handle.dispose();
+            }
+        }
+
+        internal void send(float timeOut)
+        {
+            string url = endpoint + "/" + request.controller + "/" + request.action;
+            string body = JsonConvert.SerializeObject(request.param);
+            Task.Run(async () =>
+            {
+                Response answer;
+                using (var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(timeOut)))
+                {
+                    try
+                    {
+                        var message = await http.PostAsync(url, new StringContent(body, Encoding.UTF8, "application/json"), cancel.Token);
+                        string text = await message.Content.ReadAsStringAsync(cancel.Token);
+                        answer = message.IsSuccessStatusCode ? JsonConvert.DeserializeObject<Response>(text) : null;
+                        if (answer == null)
+                        {
+                            answer = failure(RESULT_CODES.NETWORK.BAD_RESPONSE);
+                        }
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        answer = failure(RESULT_CODES.NETWORK.TIMEOUT);
+                    }
+                    catch (HttpRequestException)
+                    {
+                        answer = failure(RESULT_CODES.NETWORK.FAILED);
+                    }
+                    catch (Exception)
+                    {
+                        answer = failure(RESULT_CODES.NETWORK.BAD_RESPONSE);
+                    }
+                }
+                response = answer;
+                finished.Enqueue(this);
+            });
+        }
+
+        private Response failure(RESULT_CODES.NETWORK code)
+        {
+            isException = true;
+            return new Response() { code = (int)code };
+        }
+
+        private void dispose()
+        {
+            isDone = true;
+            Action<NetworkHandler> handler = request.callback;
+            if (isException)
+            {
+                handler = request.exceptionCallback ?? exceptionHandler ?? handler;
+            }
+            if (handler != null)
+            {
+                handler(this);
+            }
+        }
+    }
+}
