@@ -138,5 +138,6 @@ namespace Server
         public const int UnknownAction = -9001;
         public const int NoData = -9002;
         public const int NotFinished = -9003;
+        public const int UnknownUser = -5002;
     }
 }
