@@ -17,6 +17,20 @@ public class Client
 
     public static bool isManage { get; private set; }
 
+    public static long userObjectID;
+
+    public static string accessToken = String.Empty;
+
+    /// <summary>
+    /// The stage the server started last (Game.stageStart), sent back when it completes.
+    /// </summary>
+    public static int sessionID;
+
+    /// <summary>
+    /// The timeout of the game's requests, which pass none of their own.
+    /// </summary>
+    private const float DefaultTimeOut = 30f;
+
     private static Action<NetworkHandler> exceptionHandler;
 
     private static readonly HttpClient http = new HttpClient() { Timeout = Timeout.InfiniteTimeSpan };
@@ -40,6 +54,11 @@ public class Client
         var handle = new NetworkHandler(new Request(callback, exceptionCallback, flag, controller, action, param));
         handle.send(timeOut);
         return handle;
+    }
+
+    public NetworkHandler request(Action<NetworkHandler> callback, bool flag, string controller, string action, Hashtable param)
+    {
+        return request(callback, null, flag, controller, action, param, DefaultTimeOut);
     }
 
     public static class RESULT_CODES
