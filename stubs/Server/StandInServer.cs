@@ -139,5 +139,7 @@ namespace Server
         public const int NoData = -9002;
         public const int NotFinished = -9003;
         public const int UnknownUser = -5002;
+        public const int NotStarted = -9004;
+        public const int WrongAccessToken = -3002;
     }
 }
