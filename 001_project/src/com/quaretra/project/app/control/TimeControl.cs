@@ -1,0 +1,22 @@
+using System;
+
+namespace com.quaretra.project.app.control
+{
+	/// <summary>
+	/// 시간 정보
+	/// </summary>
+	public static class TimeControl
+	{
+		#region Static Property
+
+		/// <summary>
+		/// 현재 시간
+		/// </summary>
+		public static DateTime CurrentTime
+		{
+			get { return DateTime.Now; }
+		}
+
+		#endregion
+	}
+}
