@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.GameObject: a named, activatable bag of components with Unity's Awake rule
-// (a component is woken when it is added to, or its object becomes, active in the hierarchy) and SendMessage.
+// (a component is woken when it is added to, or its object becomes, active in the hierarchy), RequireComponent
+// and SendMessage.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,6 +54,13 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (GetComponent(require.m_Type0) == null)
+                {
+                    AddComponent(require.m_Type0);
+                }
+            }
             var component = (Component)Activator.CreateInstance(type, true);
             Attach(component);
             if (activeInHierarchy)

@@ -1745,9 +1745,9 @@ namespace com.quaretra.project.app.view.ingame
             this.MissShakeAnimTrans.localPosition = localPos;
 
             this.MissShakeAnimSecRemain -= Time.deltaTime;
-            if ( 0.0f > this.MissShakeAnimSecRemain )
+            if ( 0.0f >= this.MissShakeAnimSecRemain )
             {
-                this.MissShakeAnimSecRemain = 0.0f;
+                this.StopMissShake();
             }
         }
 
