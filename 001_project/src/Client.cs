@@ -69,6 +69,14 @@ public class Client
             TIMEOUT = -2,
             BAD_RESPONSE = -3,
         }
+
+        public enum ACCOUNT
+        {
+            DUPLICATED_NICKNAME = -5000,
+            BAD_NICKNAME = -5001,
+            NOTFOUND_USER = -5002,
+            WRONG_AUTH_STRING = -3002,
+        }
     }
 
     public class Request

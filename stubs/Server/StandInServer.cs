@@ -138,6 +138,8 @@ namespace Server
         public const int UnknownAction = -9001;
         public const int NoData = -9002;
         public const int NotFinished = -9003;
+        public const int DuplicatedNickname = -5000;
+        public const int BadNickname = -5001;
         public const int UnknownUser = -5002;
         public const int NotStarted = -9004;
         public const int WrongAccessToken = -3002;

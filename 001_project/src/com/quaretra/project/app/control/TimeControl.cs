@@ -17,6 +17,14 @@ namespace com.quaretra.project.app.control
 			get { return DateTime.Now; }
 		}
 
+		/// <summary>
+		/// 현재 시간( 1970-01-01 UTC 부터의 ms )
+		/// </summary>
+		public static long CurrentTimeMs
+		{
+			get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+		}
+
 		#endregion
 	}
 }

@@ -1,3 +1,5 @@
+using com.quaretra.project.client.model.type;
+
 namespace com.quaretra.project.app.control
 {
 	/// <summary>
@@ -5,6 +7,18 @@ namespace com.quaretra.project.app.control
 	/// </summary>
 	public class VersionControl
 	{
+		#region Static Property
+
+		/// <summary>
+		/// 빌드 언어
+		/// </summary>
+		public static Language BuildLanguage
+		{
+			get { return Language.Japanese; }
+		}
+
+		#endregion
+
 		#region Enum
 
 		/// <summary>

@@ -1,0 +1,6 @@
+namespace com.quaretra.project.client.model.type
+{
+    public enum Channel
+    {
+    }
+}
