@@ -16,6 +16,15 @@ namespace UnityEngine
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 
+        public static Vector2 one { get { return new Vector2(1f, 1f); } }
+
+        /// <summary>Multiplies each component by the same component of <paramref name="scale"/>.</summary>
+        public void Scale(Vector2 scale)
+        {
+            x *= scale.x;
+            y *= scale.y;
+        }
+
         public static Vector2 operator +(Vector2 a, Vector2 b)
         {
             return new Vector2(a.x + b.x, a.y + b.y);

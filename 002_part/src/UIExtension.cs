@@ -1,7 +1,7 @@
 /// <summary>
 /// Per-widget download state is kept in uiTag[1] as a WWWGeneration.
 /// </summary>
-public static class UIWidgetExtension {
+public static class UIExtension {
 	/// <summary>
 	/// value counts SetTexture calls on one widget, so a download callback can tell whether a newer
 	/// request has replaced it.
