@@ -27,6 +27,11 @@ public class Client
     public static int sessionID;
 
     /// <summary>
+    /// Messages wait on the server that the player has not fetched; MessageControl.GetMessageList clears it.
+    /// </summary>
+    public static bool isNewMessage;
+
+    /// <summary>
     /// The timeout of the game's requests, which pass none of their own.
     /// </summary>
     private const float DefaultTimeOut = 30f;

@@ -1,5 +1,5 @@
 // The account of the user a request names: nickname checks and changes, language and profile image, lookup by
-// nickname and leaving, over the "Users" of data.json.
+// nickname, the message list and leaving, over the "Users" of data.json.
 using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
@@ -65,6 +65,11 @@ namespace Server
                     ? Reply.Fail(Codes.UnknownUser)
                     : Reply.Ok(new JObject { { "objectID", found["UserObjectID"] }, { "nickname", found["Nickname"] } });
             });
+        }
+
+        public Reply GetMessageList(JObject request)
+        {
+            return AccessToken.Serve(state, request, user => Reply.Ok(new JObject { { "MessageList", user["Messages"] } }));
         }
 
         /// <summary>The user is removed when the saved account and the password are the user's.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Object: the base of every engine object, with Unity's "destroyed equals null" rule.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -21,6 +22,12 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj)
         {
             Destroy(obj);
+        }
+
+        /// <summary>The first component of this type on an object active in the hierarchy, or null.</summary>
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return GameObject.all.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<T>()).FirstOrDefault(found => found != null);
         }
 
         public static void DontDestroyOnLoad(Object target)

@@ -13,6 +13,7 @@ namespace com.quaretra.project.app.control
 		public const string PATH_FOLDER_AUTO_SYNC = "autosync";
 		public const string PATH_FOLDER_IMAGE_ICON = "image/icon";
 		public const string PATH_FOLDER_IMAGE_EMBLEM = "image/emblem";
+		public const string PATH_FOLDER_IMAGE_CARD = "image/card";
 		public const string PATH_FOLDER_IMAGE_CASH_PURCHASE_EVENT = "image/cashpurchaseevent";
 
 		public const string PATH_FILE_ASSET_GROUP = "asset/group";

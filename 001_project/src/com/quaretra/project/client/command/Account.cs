@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections;
 using com.quaretra.project.client.model.account;
+using com.quaretra.project.client.storage;
 
 namespace com.quaretra.project.client.command
 {
@@ -120,6 +121,37 @@ namespace com.quaretra.project.client.command
                 {"UserObjectID", Client.userObjectID},
                 {"AccessToken", Client.accessToken},
                 {"Nickname", nickname},
+            });
+        }
+
+        /// <summary>
+        // 메시지 목록
+        /// </summary>
+        public static NetworkHandler getMessageList(Action<NetworkHandler> callback)
+        {
+            // On success the messages are loaded into storage, under the "Account" tag that
+            // UserControl opens them with, before the callback runs.
+            return client.request((NetworkHandler handle) =>
+            {
+                if (handle.isSucceed)
+                {
+                    JObject from = (JObject)handle.response.result;
+                    JArray messageList = (JArray)from["MessageList"];
+                    Storage<long, Message>.Open(messageList.ToObject<Message[]>(),
+                    delegate (Message v)
+                    {
+                        return v.objectID;
+                    }, "Account");
+                }
+                if (callback != null)
+                {
+                    callback(handle);
+                }
+            }, false, "Account", "GetMessageList",
+            new Hashtable()
+            {
+                {"UserObjectID", Client.userObjectID},
+                {"AccessToken", Client.accessToken},
             });
         }
 

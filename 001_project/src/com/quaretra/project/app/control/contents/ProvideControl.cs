@@ -487,11 +487,11 @@ namespace com.quaretra.project.app.control.contents
 				public static void Open (Action callback, string tag = "")
 				{
 						Callback = callback;
-						if (client.Client.isNewMessage) {
+						if (Client.isNewMessage) {
 								LoadingIndicator.Active ();
 								MessageControl.GetMessageList (true, result => {
 										LoadingIndicator.Complete ();
-										if (result == API_RESULT.OK) {
+										if (result == API_RESULT.Ok) {
 												OpenPopup (tag);
 										}
 								});
