@@ -1,13 +1,8 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Net.Http;
-using System.Threading.Tasks;
 
 using Ext.Unity3D.Cdn;
-using com.quaretra.project.app.control.based;
 using static Ext.Unity3D.Cdn.WWWFile;
 
 namespace com.quaretra.project.app.control
@@ -24,12 +19,6 @@ namespace com.quaretra.project.app.control
 		public const string SOUND_RECIVEWIND = "sound/receive_wind";
 		public const string SOUND_CARDRECIEVE = "sound/card_receive";
 		public const string SOUND_EQUIP = "sound/equip";
-
-		#endregion
-
-		#region Static Field
-
-		private static readonly HttpClient http = new HttpClient();
 
 		#endregion
 
@@ -56,31 +45,23 @@ namespace com.quaretra.project.app.control
 		}
 
 		/// <summary>
-		/// 텍스처 미리 받기( 설치되지 않은 파일을 받아 설치하고, 모두 끝나면 다음 프레임에 콜백 )
+		/// 텍스처 미리 받기( 모두 받으면 콜백 )
 		/// </summary>
 		public static void PreloadTexture( List<DownloadPath> list, Action callback )
 		{
-			CoroutineTaskManager.AddTask( WaitFor( Task.WhenAll( list.Select( Install ) ), callback ) );
-		}
-
-		private static async Task Install( DownloadPath path )
-		{
-			var file = new Uri( DownloadPath.GetFileInstalledUri( path ) ).LocalPath;
-			if( false == File.Exists( file ) )
+			int remain = list.Count;
+			if( 0 == remain && null != callback )
 			{
-				var bytes = await http.GetByteArrayAsync( path.Url() );
-				Directory.CreateDirectory( Path.GetDirectoryName( file ) );
-				await File.WriteAllBytesAsync( file, bytes );
+				callback();
 			}
-		}
-
-		private static IEnumerator WaitFor( Task task, Action callback )
-		{
-			while( false == task.IsCompleted )
+			foreach( var path in list )
 			{
-				yield return null;
+				WWWFile.LoadFrom_Ram_or_File_or_Location( WWWFile.TYPE.Texture, path.Url(), WWWFile_DownloadPathExternalInterface.FilePath( path ),
+					WWWFile_DownloadPathExternalInterface.Version( path ), WWWFile_DownloadPathExternalInterface.Locations( path ), 16, WWWFile.ORDER.Default, ( result ) =>
+				{
+					if( 0 == --remain && null != callback ) callback();
+				} );
 			}
-			if( null != callback ) callback();
 		}
 
 		/// <summary>
