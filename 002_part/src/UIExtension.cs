@@ -69,11 +69,7 @@ public static class UIExtension {
 					}
 				};
 
-				var result = Ext.Unity3D.Cdn.WWWFile.LoadFrom_Ram_or_File_or_Location(Ext.Unity3D.Cdn.WWWFile.TYPE.Texture,
-					path.Url, path.FilePath, path.Version, path.Locations, 16, Ext.Unity3D.Cdn.WWWFile.ORDER.Default, failCallback);
-				// Stored so ClearTexture can cancel it if it is still running.
-				gen.result = result;
-				return result;
+				return Load(gen, path, failCallback);
 			} else if (null != path.DefaultTexture) {
 				SetTextureFromBuiltIn(tex, path.DefaultTexture, isMakePixelPerfect, isAutoVisible);
 			}
@@ -84,14 +80,26 @@ public static class UIExtension {
 		return null;
 	}
 
+	static Ext.Unity3D.Cdn.WWWFile.Result Load(WWWGeneration gen, TexturePath path, Ext.Unity3D.Cdn.WWWFile.OnResultCallback callback) {
+		var result = Ext.Unity3D.Cdn.WWWFile.LoadFrom_Ram_or_File_or_Location(Ext.Unity3D.Cdn.WWWFile.TYPE.Texture,
+			path.Url, path.FilePath, path.Version, path.Locations, 16, Ext.Unity3D.Cdn.WWWFile.ORDER.Default, callback);
+		// Stored so ClearTexture can cancel it if it is still running.
+		gen.result = result;
+		return result;
+	}
+
+	static void Cancel(WWWGeneration gen) {
+		var result = gen.result;
+		gen.result = null;
+
+		if (result != null && result.Value != null && !result.Value.IsDone)
+			result.Cancel();
+	}
+
 	public static void ClearTexture(this UITexture tex) {
 		var gen = tex.uiTag[1] as WWWGeneration;
 		if (gen != null) {
-			var result = gen.result;
-			gen.result = null;
-
-			if (result != null && result.Value != null && !result.Value.IsDone)
-				result.Cancel();
+			Cancel(gen);
 
 			tex.mainTexture = null;
 			// Only re-enables a widget that this code hid.
@@ -100,6 +108,41 @@ public static class UIExtension {
 				tex.enabled = true;
 			}
 		}
+	}
+
+	static readonly System.Runtime.CompilerServices.ConditionalWeakTable<UnityEngine.UI.RawImage, WWWGeneration> rawImageGenerations =
+		new System.Runtime.CompilerServices.ConditionalWeakTable<UnityEngine.UI.RawImage, WWWGeneration>();
+
+	/// <summary>
+	/// The uGUI twin of SetTexture, for a RawImage: drops what it showed and keeps it hidden until the newest
+	/// download arrives. A failed or missing download leaves it empty and hidden.
+	/// </summary>
+	public static Ext.Unity3D.Cdn.WWWFile.Result SetCdnTexture(this UnityEngine.UI.RawImage image, Ext.Unity3D.Cdn.WWWFile.DownloadPath path, System.Action<bool> callback = null) {
+		if (image) {
+			var gen = rawImageGenerations.GetOrCreateValue(image);
+			Cancel(gen);
+			// Bumping the generation makes callbacks from earlier requests stale.
+			int genValue = ++gen.value;
+			image.texture = null;
+			image.enabled = false;
+
+			TexturePath texturePath = path;
+			if (!string.IsNullOrEmpty(texturePath.Url) && !string.IsNullOrEmpty(texturePath.FilePath)) {
+				return Load(gen, texturePath, (r) => {
+					if (image && genValue == gen.value) {
+						image.texture = r.Value.Texture;
+						image.enabled = r.Value.IsSucceed;
+
+						if (null != callback)
+							callback(r.Value.IsSucceed);
+					}
+				});
+			}
+
+			if (null != callback)
+				callback(false);
+		}
+		return null;
 	}
 
 	public static void SetTextureFromBuiltIn(this UITexture tex, UnityEngine.Texture texture, bool isMakePixelPerfect = false, bool isAutoVisible = true) {
@@ -127,19 +170,40 @@ public static class UIExtension {
 	/// spans -80..80.
 	/// </summary>
 	public static CenterPositionAB CalculateCenterLeftRight(UIWidget left, UIWidget right, float leftPadding = 0) {
-		CenterPositionAB ret;
-
 		var sizeA = left.relativeSize;
 		var sizeB = right.relativeSize;
 		// Widths include the transform scale.
 		sizeA.Scale(left.cachedTransform.localScale);
 		sizeB.Scale(right.cachedTransform.localScale);
 
+		return CalculateCenterLeftRight(sizeA, left.pivot, sizeB, right.pivot, leftPadding);
+	}
+
+	/// <summary>
+	/// The same for uGUI: a pivot x of 0, 0.5 or 1 places an element as NGUI's left, centre or right pivot, and one
+	/// between as the nearest of them.
+	/// </summary>
+	public static CenterPositionAB CalculateCenterLeftRight(this UnityEngine.RectTransform left, UnityEngine.RectTransform right, float leftPadding = 0) {
+		var sizeA = left.rect.size;
+		var sizeB = right.rect.size;
+		sizeA.Scale(left.localScale);
+		sizeB.Scale(right.localScale);
+
+		return CalculateCenterLeftRight(sizeA, PivotOf(left), sizeB, PivotOf(right), leftPadding);
+	}
+
+	static UIWidget.Pivot PivotOf(UnityEngine.RectTransform rt) {
+		return rt.pivot.x < 0.25f ? UIWidget.Pivot.Left : (rt.pivot.x > 0.75f ? UIWidget.Pivot.Right : UIWidget.Pivot.Center);
+	}
+
+	static CenterPositionAB CalculateCenterLeftRight(UnityEngine.Vector2 sizeA, UIWidget.Pivot leftPivot, UnityEngine.Vector2 sizeB, UIWidget.Pivot rightPivot, float leftPadding) {
+		CenterPositionAB ret;
+
 		// posA starts at the left widget's right edge, posB at that edge plus padding; the
 		// switches move them to each pivot.
 		ret.posA = ret.posB = -(sizeA.x + leftPadding + sizeB.x) * 0.5f + sizeA.x;
 		ret.posB += leftPadding;
-		switch (left.pivot) {
+		switch (leftPivot) {
 		case UIWidget.Pivot.TopLeft:
 		case UIWidget.Pivot.Left:
 		case UIWidget.Pivot.BottomLeft:
@@ -157,7 +221,7 @@ public static class UIExtension {
 		default:
 			break;
 		}
-		switch (right.pivot) {
+		switch (rightPivot) {
 		case UIWidget.Pivot.TopLeft:
 		case UIWidget.Pivot.Left:
 		case UIWidget.Pivot.BottomLeft:

@@ -10,6 +10,23 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
 
+        /// <summary>The name of its object, as in Unity.</summary>
+        public override string name
+        {
+            get { return gameObject == null ? base.name : gameObject.name; }
+            set
+            {
+                if (gameObject == null)
+                {
+                    base.name = value;
+                }
+                else
+                {
+                    gameObject.name = value;
+                }
+            }
+        }
+
         public Transform transform { get { return gameObject.transform; } }
 
         public string tag { get; set; }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.GameObject: a named, activatable bag of components with Unity's Awake rule
 // (a component is woken when it is added to, or its object becomes, active in the hierarchy), RequireComponent
-// and SendMessage.
+// and SendMessage. Adding a RectTransform replaces its Transform.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,6 +62,14 @@ namespace UnityEngine
                 }
             }
             var component = (Component)Activator.CreateInstance(type, true);
+            var newTransform = component as Transform;
+            if (newTransform != null)
+            {
+                // A RectTransform takes the place of the plain Transform, as when a uGUI component is added.
+                transform.ReplaceWith(newTransform);
+                components.Remove(transform);
+                transform = newTransform;
+            }
             Attach(component);
             if (activeInHierarchy)
             {

@@ -10,6 +10,11 @@ namespace UnityEngine
             return a < b ? a : b;
         }
 
+        public static float Abs(float f)
+        {
+            return f < 0f ? -f : f;
+        }
+
         public static float Pow(float f, float p)
         {
             return (float)Math.Pow(f, p);

@@ -19,9 +19,15 @@ namespace UnityEngine
         /// </summary>
         public static T Instantiate<T>(Action<T> setup = null, Action<GameObject> dress = null) where T : MonoBehaviour
         {
-            var root = new GameObject(typeof(T).Name);
+            return (T)Instantiate(typeof(T), setup == null ? null : (Action<MonoBehaviour>)(view => setup((T)view)), dress);
+        }
+
+        /// <summary>The same for a script type known only when it runs, as when a scroller makes a cell of its cell prefab.</summary>
+        public static MonoBehaviour Instantiate(Type type, Action<MonoBehaviour> setup = null, Action<GameObject> dress = null)
+        {
+            var root = new GameObject(type.Name);
             root.SetActive(false);
-            T view = root.AddComponent<T>();
+            var view = (MonoBehaviour)root.AddComponent(type);
             if (setup != null)
             {
                 setup(view);

@@ -50,6 +50,23 @@ namespace UnityEngine
             return children.Find(child => child.gameObject.name == childName);
         }
 
+        /// <summary>Puts <paramref name="other"/> in this transform's place in the tree, with its position, scale and children.</summary>
+        internal void ReplaceWith(Transform other)
+        {
+            other.localPosition = localPosition;
+            other.localScale = localScale;
+            foreach (var child in children.ToArray())
+            {
+                child.SetParent(other);
+            }
+            if (parentTransform != null)
+            {
+                parentTransform.children[parentTransform.children.IndexOf(this)] = other;
+                other.parentTransform = parentTransform;
+                parentTransform = null;
+            }
+        }
+
         public IEnumerator GetEnumerator()
         {
             return children.GetEnumerator();

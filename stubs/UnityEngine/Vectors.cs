@@ -120,6 +120,8 @@ namespace UnityEngine
             this.height = height;
         }
 
+        public Vector2 size { get { return new Vector2(width, height); } }
+
         public float xMin { get { return x; } }
 
         public float yMin { get { return y; } }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Ext.Unity3D;
 
 namespace com.quaretra.project.app.view
 {
@@ -13,6 +14,7 @@ namespace com.quaretra.project.app.view
         public GameObject gameObject;
 
         private Transform cachedTransform;
+        private RectTransform cachedRectTransform;
         private Animation cachedAnimation;
         private AnimationState cachedAnimState;
         private UISprite cachedSprite;
@@ -20,6 +22,12 @@ namespace com.quaretra.project.app.view
         public Transform transform
         {
             get { return this.cachedTransform ? this.cachedTransform : (this.cachedTransform = this.gameObject.transform); }
+        }
+
+        /// <summary>The transform of a uGUI object.</summary>
+        public RectTransform rectTransform
+        {
+            get { return this.cachedRectTransform ? this.cachedRectTransform : (this.cachedRectTransform = this.gameObject.GetComponent<RectTransform>()); }
         }
 
         public Animation animation
@@ -52,6 +60,7 @@ namespace com.quaretra.project.app.view
         {
             this.gameObject = gameObject;
             this.cachedTransform = null;
+            this.cachedRectTransform = null;
             this.cachedAnimation = null;
             this.cachedAnimState = null;
             this.cachedSprite = null;
@@ -67,15 +76,23 @@ namespace com.quaretra.project.app.view
         /// </summary>
         public void AnimationPlayAndShow(bool play)
         {
+            this.AnimationPlayAndShow(play, true);
+        }
+
+        /// <summary>
+        /// The same, with the clip rewound (played from the start, stopped at the start) only when asked; else it
+        /// plays on from, or stops at, where it stands.
+        /// </summary>
+        public void AnimationPlayAndShow(bool play, bool rewind)
+        {
             if (play)
             {
                 this.gameObject.SetActive(true);
-                this.animation.Rewind();
-                this.animation.Play();
+                this.animation.ForcePlay(rewind);
             }
             else
             {
-                this.animation.Stop();
+                this.animation.ForceStop(rewind);
                 this.gameObject.SetActive(false);
             }
         }

@@ -59,11 +59,14 @@ namespace com.quaretra.project.app.view.main
             if (this.fenmevan.gameObject.activeSelf)
             {
                 // isDoneFenmevan is never reset here, so DoneFenmevan fires at most once per
-                // instance even while the logo stays active.
+                // instance.
                 if(!this.fenmevan.animation.isPlaying && !this.isDoneFenmevan)
                 {
                     this.DoEvent<int>((int)EVENT.DoneFenmevan, null);
                     this.isDoneFenmevan = true;
+
+                    this.fenmevan.AnimationPlayAndShow(false, true);
+                    this.partner.AnimationPlayAndShow(true, true);
                 }
             }
             else if (this.partner.gameObject.activeSelf)
@@ -87,7 +90,7 @@ namespace com.quaretra.project.app.view.main
             set
             {
                 // Both logos are always stopped first. True then starts only fenmevan, and partner
-                // is started elsewhere.
+                // starts when fenmevan's clip ends.
                 this.fenmevan.AnimationPlayAndShow(false, true);
                 this.partner.AnimationPlayAndShow(false, true);
 
