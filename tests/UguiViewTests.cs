@@ -254,8 +254,7 @@ namespace Tests
             view.OnClickAllCard(null);
             view.OnBestGroup(null);
             view.OnBack(view.gameObject);
-            var raised = new[] { CardBookView.EVENT.Inventory, CardBookView.EVENT.AllCard, CardBookView.EVENT.BestCardBook };
-            Assert.Equal(raised.Select(e => ((int)e, (GameObject)null)).Append(((int)SYSTEM_EVENT.Back, view.gameObject)), events);
+            Assert.Equal(new[] { ((int)CardBookView.EVENT.Inventory, null), (1, null), (2, null), ((int)SYSTEM_EVENT.Back, view.gameObject) }, events);
         }
 
         [Theory]
@@ -283,11 +282,13 @@ namespace Tests
 
         public HelpViewTests() : base(v =>
         {
-            // What the inspector sets: two tabs wired to OnValueChanged, the cell prefab and the page width.
+            // As the inspector sets them: tabs wired to OnValueChanged, the cell prefab, the page width.
             var tabs = new[] { "tab0", "tab1" }.Select(name => new GameObject(name).AddComponent<Toggle>()).ToList();
-            tabs.ForEach(tab => tab.transform.SetParent(v.transform));
             tabs.ForEach(tab => tab.onValueChanged.AddListener(on => v.OnValueChanged(tab)));
-            var fields = new Dictionary<string, object> { ["toggles"] = tabs, ["cellViewPrefab"] = Prefab.Instantiate<HelpItemView>(), ["itemSize"] = 300f };
+            var cell = Prefab.Instantiate<HelpItemView>();
+            tabs.ForEach(tab => tab.transform.SetParent(v.transform));
+            cell.transform.SetParent(v.transform);
+            var fields = new Dictionary<string, object> { ["toggles"] = tabs, ["cellViewPrefab"] = cell, ["itemSize"] = 300f };
             foreach (var field in fields)
             {
                 typeof(HelpView).GetField(field.Key, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(v, field.Value);
