@@ -17,7 +17,15 @@ namespace Tests
         [ModuleInitializer]
         internal static void PointAtTempFolder()
         {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "unity-tests-" + Environment.ProcessId));
+            string folder = Path.Combine(Path.GetTempPath(), "unity-tests-" + Environment.ProcessId);
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+            {
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            };
         }
 
         public static StandInServer StartServer(int port = StandInServer.DefaultPort)
