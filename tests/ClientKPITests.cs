@@ -44,18 +44,7 @@ namespace Tests
         [Fact]
         public void PicksAServerAndChangesIt()
         {
-            EnterLocal();
-            Assert.Equal("http://localhost:52580/api", Client.endpoint);
-            Host.Press("Change Server");
-            Assert.True(Host.Shows("Select Server"));
-
-            Host.Press("Real");
-            Assert.True(Host.Shows("[サーバ選択]"));
-            Host.Press("NO");
-            Assert.True(Host.Shows("Select Server"));
-            Host.Press("Real");
-            Host.Press("YES");
-            Assert.Equal("http://real-manage.example/api", Client.endpoint);
+            Host.PicksAServerAndChangesIt(() => EnterLocal());
         }
 
         [Theory]

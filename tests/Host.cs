@@ -1,8 +1,11 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Server;
 using UnityEngine;
 using Xunit;
@@ -92,10 +95,72 @@ namespace Tests
             Frames(2);
         }
 
+        /// <summary>Picks Local, changes server, then Real: NO goes back, YES enters. The tool starts on its server list.</summary>
+        public static void PicksAServerAndChangesIt(Action enterLocal)
+        {
+            enterLocal();
+            Assert.Equal("http://localhost:52580/api", Client.endpoint);
+            Press("Change Server");
+            Assert.True(Shows("Select Server"));
+
+            Press("Real");
+            Assert.True(Shows("[サーバ選択]"));
+            Press("NO");
+            Assert.True(Shows("Select Server"));
+            Press("Real");
+            Press("YES");
+            Assert.Equal("http://real-manage.example/api", Client.endpoint);
+        }
+
         public static void Select(int tab)
         {
             GUIPass.Queue(GUIPass.Controls.First(c => c.Kind == "Toolbar").Number, tab.ToString());
             Frames(2);
+        }
+    }
+
+    /// <summary>Serves 20 px tall PNGs on a free port: 30 wide where the name holds "wide", else 10; "missing" gives 404, "slow" comes late.</summary>
+    public sealed class ImageServer : IDisposable
+    {
+        private readonly HttpListener files = new HttpListener();
+
+        public ImageServer()
+        {
+            Root = "http://localhost:" + Host.FreePort() + "/";
+            files.Prefixes.Add(Root);
+            files.Start();
+            Task.Run(async () =>
+            {
+                while (files.IsListening)
+                {
+                    var context = await files.GetContextAsync();
+                    _ = Task.Run(async () =>
+                    {
+                        string name = context.Request.Url.AbsolutePath.Trim('/');
+                        lock (Served)
+                        {
+                            Served.Add(name);
+                        }
+                        await Task.Delay(name.Contains("slow") ? 200 : 0);
+                        var png = new byte[24];
+                        new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(png, 0);
+                        png[19] = (byte)(name.Contains("wide") ? 30 : 10);
+                        png[23] = 20;
+                        context.Response.StatusCode = name.Contains("missing") ? 404 : 200;
+                        context.Response.OutputStream.Write(png, 0, png.Length);
+                        context.Response.Close();
+                    });
+                }
+            });
+        }
+
+        public string Root { get; private set; }
+
+        public List<string> Served { get; } = new List<string>();
+
+        public void Dispose()
+        {
+            files.Close();
         }
     }
 }

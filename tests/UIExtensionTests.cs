@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Threading.Tasks;
 using Ext.Unity3D.Cdn;
 using UnityEngine;
 using Xunit;
@@ -11,53 +9,18 @@ namespace Tests
 {
     public class UIExtensionTests : IDisposable
     {
-        private readonly HttpListener files = new HttpListener();
-        private readonly string root;
-        private readonly List<string> served = new List<string>();
+        private readonly ImageServer files = new ImageServer();
         private readonly UITexture tex = Prefab.Instantiate<UITexture>();
-
-        public UIExtensionTests()
-        {
-            root = "http://localhost:" + Host.FreePort() + "/";
-            files.Prefixes.Add(root);
-            files.Start();
-            Task.Run(async () =>
-            {
-                while (files.IsListening)
-                {
-                    var context = await files.GetContextAsync();
-                    string name = context.Request.Url.AbsolutePath.Trim('/');
-                    lock (served)
-                    {
-                        served.Add(name);
-                    }
-                    int size = name.StartsWith("wide") ? 30 : 10;
-                    byte[] png = Png(size, 20);
-                    context.Response.StatusCode = name.StartsWith("missing") ? 404 : 200;
-                    context.Response.OutputStream.Write(png, 0, png.Length);
-                    context.Response.Close();
-                }
-            });
-        }
 
         public void Dispose()
         {
-            files.Close();
+            files.Dispose();
             UnityEngine.Object.Destroy(tex.gameObject);
-        }
-
-        private static byte[] Png(int width, int height)
-        {
-            var png = new byte[24];
-            new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(png, 0);
-            png[19] = (byte)width;
-            png[23] = (byte)height;
-            return png;
         }
 
         private TexturePath Path(string name, Texture fallback = null)
         {
-            return new TexturePath(new WWWFile.DownloadPath(root + name, "test/" + name + Guid.NewGuid(), "1", false), fallback);
+            return new TexturePath(new WWWFile.DownloadPath(files.Root + name, "test/" + name + Guid.NewGuid(), "1", false), fallback);
         }
 
         [Fact]
@@ -78,7 +41,7 @@ namespace Tests
             tex.SetTexture(path, false, true, ok => loaded = ok);
             Host.Until(() => loaded != null);
             Assert.True(loaded.Value);
-            Assert.Single(served);
+            Assert.Single(files.Served);
         }
 
         [Fact]

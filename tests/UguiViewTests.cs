@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Reflection;
 using System.Threading.Tasks;
 using com.quaretra.project.app.control.based;
@@ -17,45 +16,25 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>A view made as its prefab, its events kept, and PNGs served: 30 wide if named so, else 10; "slow" late.</summary>
+    /// <summary>A view made as its prefab, its events kept, and PNGs served.</summary>
     public abstract class UguiViewTests<T> : IDisposable where T : MonoBehaviour
     {
         private static readonly AnimationClip Count = new AnimationClip { name = "count", length = 0.1f };
         private static readonly AnimationClip Minus = new AnimationClip { name = "minus", length = 0.2f };
 
-        private readonly HttpListener files = new HttpListener();
-        private readonly string root = "http://localhost:" + Host.FreePort() + "/";
+        private readonly ImageServer files = new ImageServer();
         protected readonly List<(int, GameObject)> events = new List<(int, GameObject)>();
         protected readonly T view;
 
         protected UguiViewTests(Action<T> setup = null, Action<GameObject> dress = null)
         {
-            files.Prefixes.Add(root);
-            files.Start();
-            Task.Run(async () =>
-            {
-                while (files.IsListening)
-                {
-                    var context = await files.GetContextAsync();
-                    _ = Task.Run(async () =>
-                    {
-                        string name = context.Request.Url.AbsolutePath;
-                        await Task.Delay(name.Contains("slow") ? 200 : 0);
-                        var png = new byte[24];
-                        new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }.CopyTo(png, 0);
-                        png[19] = (byte)(name.Contains("wide") ? 30 : 10);
-                        context.Response.OutputStream.Write(png, 0, png.Length);
-                        context.Response.Close();
-                    });
-                }
-            });
             view = Prefab.Instantiate<T>(setup, dress ?? Dress);
             (view as View)?.Listener = (sender, eventId, go) => events.Add((eventId, go));
         }
 
         public void Dispose()
         {
-            files.Close();
+            files.Dispose();
             UnityEngine.Object.Destroy(view.gameObject);
         }
 
@@ -84,7 +63,7 @@ namespace Tests
             }
         }
 
-        protected WWWFile.DownloadPath Image(string name) => new WWWFile.DownloadPath(root + name, "test/" + name + Guid.NewGuid(), "1", false);
+        protected WWWFile.DownloadPath Image(string name) => new WWWFile.DownloadPath(files.Root + name, "test/" + name + Guid.NewGuid(), "1", false);
 
         protected GameObject Find(string name) => view.transform.Find(name).gameObject;
 
