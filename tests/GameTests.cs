@@ -35,7 +35,7 @@ namespace Tests
 
             List<RecentProvide> rewards;
             Assert.Equal(2, Complete(out rewards));
-            Assert.Equal(new[] { "stageClear", "leagueGiftHeadPhone" }, rewards.Select(reward => reward.tag));
+            Assert.Equal(new[] { "stageClear", "leagueGiftHeadPhone", "stageClear" }, rewards.Select(reward => reward.tag));
             Assert.Equal(900000, (int)User()["Records"][0]["score"]);
         }
 

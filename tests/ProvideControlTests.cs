@@ -43,16 +43,14 @@ namespace Tests
             base.Dispose();
         }
 
-        /// <summary>A new card of user 1001 on the server (card code 400 + id), as a reward's context lists it.</summary>
-        private JObject NewCard(long id, short artist = 9, int stat = 10, string image = null)
+        /// <summary>A new card (card code 400 + id), as a reward's context lists it.</summary>
+        private static JObject NewCard(long id, short artist = 9, int stat = 10)
         {
-            var card = new JObject { { "objectID", id }, { "cardCode", 400 + id }, { "grade", 1 }, { "level", 1 }, { "equip", false },
-                { "artistCode", artist }, { "stats", new JArray(stat) }, { "largeImage", image } };
-            ((JArray)User()["Cards"]).Add(card);
-            return card;
+            return new JObject { { "objectID", id }, { "cardCode", 400 + id }, { "grade", 1 }, { "level", 1 }, { "equip", false },
+                { "artistCode", artist }, { "stats", new JArray(stat) } };
         }
 
-        private JObject[] Cards(int count)
+        private static JObject[] Cards(int count)
         {
             return Enumerable.Range(31, count).Select(id => NewCard(id)).ToArray();
         }
@@ -60,6 +58,15 @@ namespace Tests
         private static Data Reward(ItemCategory item, int quantity, string tag = "", params JObject[] cards)
         {
             return new Data(new RecentProvide { tag = tag, item = item, quantity = quantity, context = cards.Length == 0 ? null : new JArray(cards) });
+        }
+
+        /// <summary>Plays stage 101 to the end; the server gives its StageCompleteRewards, a pack's cards becoming user 1001's.</summary>
+        private Data[] Stage()
+        {
+            List<RecentProvide> rewards = null;
+            Done(Game.stageStart(null, 101, 2));
+            Done(Game.stageComplete((handle, list, headphone) => rewards = list, 900000, 0, 0, 0, 0, 0, 5, false));
+            return ProvideControl.CreateList(rewards).ToArray();
         }
 
         private void Give(TYPE type, params Data[] rewards)
@@ -155,19 +162,30 @@ namespace Tests
             Assert.Empty(ProvideControl.ViewList);
         }
 
+        /// <summary>The stage's pack: card 306 of artist 1 (stats 120, beating card 5's 100) and 307 of artist 2, given ids 23 and 24.</summary>
         [Fact]
-        public void CardPacksPreloadTheirImagesThenEquipTheBetterCardsThenShowTheGradeUp()
+        public void TheStagePackPreloadsItsImagesThenEquipsTheBetterCardsThenShowsTheGradeUp()
         {
-            string image = "http://localhost:" + server.Port + "/cdn/card/431.png";
-            Give(TYPE.Card, Reward(ItemCategory.CARD_PACK_NORMAL, 5, "", NewCard(31, 1, 150, image), NewCard(32, 2, 50), NewCard(33), NewCard(34), NewCard(35)));
+            server.State["StageCompleteRewards"][2]["context"][0]["largeImage"] = "http://localhost:" + server.Port + "/cdn/card/306.png";
+            Give(TYPE.Card, Stage());
             Assert.NotNull(Object.FindObjectOfType<LoadingIndicator>());
-            Press("Custom/Popup_New_5Card_Get", 2);
-            Assert.Contains(server.Log, line => line.StartsWith("GET /cdn/card/431.png"));
-            Assert.True(File.Exists(Path.Combine(WWWFile.InstallRoot, AssetPathControl.PATH_FOLDER_IMAGE_CARD, "431")));
+            Press("Custom/Popup_New_1Card_Get", 2);
+            Assert.Contains(server.Log, line => line.StartsWith("GET /cdn/card/306.png"));
+            Assert.True(File.Exists(Path.Combine(WWWFile.InstallRoot, AssetPathControl.PATH_FOLDER_IMAGE_CARD, "306")));
             Press("Custom/Popup_CardBook_Gradeup");
-            Assert.Equal(new long[] { 31, 32, 33 }, Equipped());
             Assert.True(done);
             Assert.Null(Object.FindObjectOfType<LoadingIndicator>());
+
+            var equipped = new List<long>();
+            Done(CardInventory.getCardList(null));
+            for (var node = Storage<long, Card>.First; node != null; node = node.Next)
+            {
+                if (node.Value.Value.equip)
+                {
+                    equipped.Add(node.Value.Key);
+                }
+            }
+            Assert.Equal(new long[] { 23, 24 }, equipped);
         }
 
         [Theory]
@@ -184,27 +202,30 @@ namespace Tests
             Assert.True(done);
         }
 
-        /// <summary>Card 5 of artist 1, stats 100, is equipped; the new cards are 31, 32, ... given as artist:stat.</summary>
+        /// <summary>Card 5 of artist 1, stats 100, is equipped; the stage's pack holds the cards given as artist:stat, which the server numbers 23, 24, ...</summary>
         [Theory]
-        [InlineData("1:150 1:170 2:50", new long[] { 32, 33 })]
-        [InlineData("1:90 1:80 2:50", new long[] { 5, 33 })]
-        [InlineData("1:150 1:150", new long[] { 31 })]
+        [InlineData("1:150 1:170 2:50", new long[] { 24, 25 })]
+        [InlineData("1:90 1:80 2:50", new long[] { 5, 25 })]
+        [InlineData("1:150 1:150", new long[] { 23 })]
         [InlineData("1:90", new long[] { 5 })]
         public void EquipPicksPerArtistTheStrongestNewCardThatBeatsTheEquippedOne(string cards, long[] equipped)
         {
-            var list = cards.Split(' ').Select((card, i) => NewCard(31 + i, short.Parse(card.Split(':')[0]), int.Parse(card.Split(':')[1]))).ToArray();
-            Give(TYPE.Card, Reward(ItemCategory.CARD_PACK_SPECIAL, list.Length, "", list));
+            var list = cards.Split(' ').Select(card => NewCard(0, short.Parse(card.Split(':')[0]), int.Parse(card.Split(':')[1]))).ToArray();
+            server.State["StageCompleteRewards"] = new JArray(new JObject { { "tag", "stageClear" }, { "item", "CARD_PACK_SPECIAL" }, { "quantity", list.Length }, { "context", new JArray(list) } });
+            Give(TYPE.Card, Stage());
             Press("Custom/Popup_New_1Card_Get", 2);
             Press("Custom/Popup_CardBook_Gradeup");
             Assert.Equal(equipped, Equipped());
         }
 
         [Fact]
-        public void WithNewMessagesTheyAreFetchedFirstAndAFullInventoryIsToldBeforeTheRewards()
+        public void AfterAGiftTheRepliesTellOfNewMessagesWhichAreFetchedFirstAndAFullInventoryIsToldBeforeTheRewards()
         {
             UserControl.CardInvenMaxCount = 4;
-            ((JArray)User()["Messages"]).Add(new JObject { { "objectID", 1 }, { "Subject", "cards" }, { "ItemType", 8 }, { "Quantity", 5 } });
-            Client.isNewMessage = true;
+            Done(Manage.addItemMessage(null, "mika", "cards", "", 8, 5));
+            Assert.False(Client.isNewMessage);
+            Done(Game.getStageStatus(null));
+            Assert.True(Client.isNewMessage);
             Give(TYPE.All, Reward(ItemCategory.DIAMOND, 10));
             Assert.Null(Object.FindObjectOfType<Popup>());
             Press("Custom/Popup_Inventory_Full");
@@ -212,6 +233,8 @@ namespace Tests
             Press("Custom/Popup_Reward");
             Assert.True(done);
             Assert.Equal(10, UserControl.Diamond);
+            Done(Game.getStageStatus(null));
+            Assert.False(Client.isNewMessage);
         }
     }
 }

@@ -27,7 +27,8 @@ public class Client
     public static int sessionID;
 
     /// <summary>
-    /// Messages wait on the server that the player has not fetched; MessageControl.GetMessageList clears it.
+    /// Messages wait on the server that the player has not fetched: set by a reply that says so
+    /// (isNewMessage), cleared by MessageControl.GetMessageList.
     /// </summary>
     public static bool isNewMessage;
 
@@ -108,6 +109,7 @@ public class Client
     {
         public int code { get; set; }
         public object result { get; set; }
+        public bool isNewMessage { get; set; }
     }
 
     public class NetworkHandler
@@ -184,6 +186,10 @@ public class Client
         private void dispose()
         {
             isDone = true;
+            if (response.isNewMessage)
+            {
+                Client.isNewMessage = true;
+            }
             Action<NetworkHandler> handler = request.callback;
             if (isException)
             {

@@ -1,4 +1,5 @@
 // The check that the game's requests pass first: the user they name must be in "Users" with that access token.
+// Their replies say whether the user has messages that arrived since the last Account.getMessageList.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -12,7 +13,13 @@ namespace Server
         {
             var user = state["Users"].Cast<JObject>().FirstOrDefault(row =>
                 (long)row["UserObjectID"] == (long)request["UserObjectID"] && (string)row["AccessToken"] == (string)request["AccessToken"]);
-            return user == null ? Reply.Fail(Codes.WrongAccessToken) : action(user);
+            if (user == null)
+            {
+                return Reply.Fail(Codes.WrongAccessToken);
+            }
+            var reply = action(user);
+            reply.isNewMessage = (bool?)user["NewMessage"] ?? false;
+            return reply;
         }
     }
 }

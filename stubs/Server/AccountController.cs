@@ -69,7 +69,11 @@ namespace Server
 
         public Reply GetMessageList(JObject request)
         {
-            return AccessToken.Serve(state, request, user => Reply.Ok(new JObject { { "MessageList", user["Messages"] } }));
+            return AccessToken.Serve(state, request, user =>
+            {
+                user["NewMessage"] = false;
+                return Reply.Ok(new JObject { { "MessageList", user["Messages"] } });
+            });
         }
 
         /// <summary>The user is removed when the saved account and the password are the user's.</summary>

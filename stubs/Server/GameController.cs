@@ -1,5 +1,6 @@
 // Stages of the user a request names: starting and completing them over the user's "Records" and "Challenge",
-// the rewards in "StageCompleteRewards" and "TutorialRewards", the tutorial step and the music download log.
+// the rewards in "StageCompleteRewards" and "TutorialRewards" (a card pack's cards become the user's), the tutorial
+// step and the music download log.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -44,7 +45,7 @@ namespace Server
                     records.Add(record);
                 }
                 record["score"] = Math.Max((int)record["score"], (int)request["Score"]);
-                return Reply.Ok(new JObject { { "StageCompleteRewardList", state["StageCompleteRewards"] } });
+                return Reply.Ok(new JObject { { "StageCompleteRewardList", Give(user, state["StageCompleteRewards"]) } });
             });
         }
 
@@ -54,7 +55,7 @@ namespace Server
             {
                 user["TutorialStep"] = request["Step"];
                 var rewards = state["TutorialRewards"][(string)request["Step"]] ?? new JArray();
-                return Reply.Ok(new JObject { { "TutorialCompleteList", rewards } });
+                return Reply.Ok(new JObject { { "TutorialCompleteList", Give(user, rewards) } });
             });
         }
 
@@ -79,6 +80,19 @@ namespace Server
                 ((JArray)user["MusicDownloads"]).Add(request["MusicID"]);
                 return Reply.Ok();
             });
+        }
+
+        /// <summary>The rewards as given: each card a reward's context lists is added to the user's cards under a new objectID.</summary>
+        private JToken Give(JObject user, JToken rewards)
+        {
+            var given = rewards.DeepClone();
+            long id = state["Users"].SelectMany(u => u["Cards"]).Select(card => (long)card["objectID"]).DefaultIfEmpty(0).Max();
+            foreach (var card in given.OfType<JObject>().SelectMany(reward => reward["context"] as JArray ?? new JArray()).Cast<JObject>())
+            {
+                card["objectID"] = ++id;
+                ((JArray)user["Cards"]).Add(card.DeepClone());
+            }
+            return given;
         }
     }
 }

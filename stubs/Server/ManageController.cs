@@ -92,7 +92,7 @@ namespace Server
             });
         }
 
-        /// <summary>Puts a gift in the user's messages.</summary>
+        /// <summary>Puts a gift in the user's messages, new until the user lists them.</summary>
         public Reply AddItemMessage(JObject request)
         {
             var user = User(u => (string)u["Nickname"] == (string)request["UserName"]);
@@ -110,6 +110,7 @@ namespace Server
                 { "Quantity", (int)request["Quantity"] },
                 { "SendDate", DateTime.Now },
             });
+            user["NewMessage"] = true;
             return Reply.Ok();
         }
 

@@ -121,6 +121,9 @@ namespace Server
         public int code { get; private set; }
         public object result { get; private set; }
 
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore)]
+        public bool isNewMessage { get; internal set; }
+
         public static Reply Ok(object result = null)
         {
             return new Reply { result = result };
