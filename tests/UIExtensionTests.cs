@@ -83,11 +83,19 @@ namespace Tests
         public void SetTextureFromBuiltInSetsItAtOnce()
         {
             var builtIn = new Texture2D(8, 2);
-            tex.enabled = false;
+            var path = Path("wide.png");
+            bool? loaded = null;
+            tex.SetTexture(path, false, true, ok => loaded = ok);
             tex.SetTextureFromBuiltIn(builtIn, true);
             Assert.Same(builtIn, tex.mainTexture);
             Assert.True(tex.enabled);
             Assert.Equal(8f, tex.cachedTransform.localScale.x);
+
+            Host.Until(() => File.Exists(WWWFile.MakeVersionPath(path.FilePath)));
+            System.Threading.Thread.Sleep(50);
+            Host.Frames(3);
+            Assert.Same(builtIn, tex.mainTexture);
+            Assert.Null(loaded);
         }
 
         [Theory]

@@ -3,8 +3,8 @@
 /// </summary>
 public static class UIExtension {
 	/// <summary>
-	/// value counts SetTexture calls on one widget, so a download callback can tell whether a newer
-	/// request has replaced it.
+	/// value counts SetTexture and SetTextureFromBuiltIn calls on one widget, so a download callback
+	/// can tell whether a newer request has replaced it.
 	/// </summary>
 	public class WWWGeneration {
 		public bool isAutoVisible;
@@ -148,9 +148,11 @@ public static class UIExtension {
 	public static void SetTextureFromBuiltIn(this UITexture tex, UnityEngine.Texture texture, bool isMakePixelPerfect = false, bool isAutoVisible = true) {
 		if (tex) {
 			var gen = tex.uiTag[1] as WWWGeneration;
-			// Drops the reference to any pending download; it is not cancelled here.
-			if (gen != null)
-				gen.result = null;
+			// Cancels any pending download and makes its callback stale.
+			if (gen != null) {
+				Cancel(gen);
+				++gen.value;
+			}
 
 			tex.mainTexture = texture;
 			if (isMakePixelPerfect)
