@@ -168,6 +168,11 @@ namespace Tests
             server.Dispose();
             Host.Press("Local");
             Host.Until(() => Host.Shows("データ取得に失敗しました。"));
+            Host.Press("OK");
+            Host.Frames(20);
+            Assert.True(Host.Shows("*Get Data"), Host.Screen);
+            Host.Press("Change Server");
+            Assert.True(Host.Shows("Select Server"));
         }
 
         [Fact]

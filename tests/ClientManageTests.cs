@@ -170,7 +170,14 @@ namespace Tests
             Assert.Equal("51", Cells()[4]);
 
             Host.Type("Target Table", "1");
-            Host.Until(() => Host.Shows("データがありません。"));
+            Done("データがありません。");
+
+            Host.Type("Selected Version [in]", "two");
+            Host.Type("Target Table", "2");
+            Assert.True(Host.Shows("不適切な文字列が含まれています。\n\n-> Selected Version"), Host.Screen);
+            Host.Press("OK");
+            Assert.True(Host.Shows("Refresh Master Names"));
+            Assert.Equal(3, Sent("GetMasterData"));
         }
 
         [Theory]

@@ -109,7 +109,7 @@ namespace Tests
             Assert.True(Shows("Select Server"));
             Press("Real");
             Press("YES");
-            Assert.Equal("http://real-manage.example/api", Client.endpoint);
+            Assert.Equal("https://real-manage.example/api", Client.endpoint);
         }
 
         public static void Select(int tab)

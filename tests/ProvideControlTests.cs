@@ -235,6 +235,13 @@ namespace Tests
             Assert.Equal(10, UserControl.Diamond);
             Done(Game.getStageStatus(null));
             Assert.False(Client.isNewMessage);
+
+            done = false;
+            Client.isNewMessage = true;
+            Client.endpoint = "http://localhost:" + Host.FreePort() + "/api";
+            Give(TYPE.All, Reward(ItemCategory.DIAMOND, 10));
+            Press("Custom/Popup_Reward");
+            Assert.True(done);
         }
     }
 }

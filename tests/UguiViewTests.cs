@@ -307,6 +307,12 @@ namespace Tests
             Host.Frames(10);
             Assert.Equal(new[] { 1, 0, 2, 0 }, jumps);
             Assert.Equal(-150f, Cells()[0].localPosition.x);
+
+            // A swipe snaps to the last page; left goes on from there.
+            view.GetComponentInChildren<EnhancedScroller>().JumpToDataIndex(2, 0f, 0f, true, EnhancedScroller.TweenType.immediate, 0f, null);
+            view.OnLeft(null);
+            Host.Until(() => jumps.Count == 6);
+            Assert.Equal(new[] { 2, 1 }, jumps.Skip(4));
         }
 
         [Fact]

@@ -121,7 +121,7 @@ namespace Tests
         [Theory]
         [InlineData(0, 700000, 2, 600000)]
         [InlineData(3, 600000, 5, -1)]
-        [InlineData(4, 900000, 7, -1)]
+        [InlineData(4, 900000, 5, -1)]
         [InlineData(4, 200000, 4, 0)]
         [InlineData(5, 900000, 5, 0)]
         public void RechargeCreditsWholeTermsAndRestartsTheClockAtTheCap(int headphone, long past, int after, long shift)

@@ -40,10 +40,10 @@ public class ClientKPI : MonoBehaviour
     private static List<KeyValuePair<VersionControl.SERVER_TYPE, string>> KPIServerUrls = new List<KeyValuePair<VersionControl.SERVER_TYPE, string>>()
     {
         new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Local,"http://localhost:52580/api"),
-        new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Dev,"http://dev-manage.example/api"),
-        new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Qa,"http://qa-manage.example/api"),
-        new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Deploy,"http://deploy-manage.example/api"),
-        new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Real,"http://real-manage.example/api")
+        new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Dev,"https://dev-manage.example/api"),
+        new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Qa,"https://qa-manage.example/api"),
+        new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Deploy,"https://deploy-manage.example/api"),
+        new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Real,"https://real-manage.example/api")
     };
 
     private VersionControl.SERVER_TYPE SelectedServer = VersionControl.SERVER_TYPE.Local;
@@ -465,6 +465,7 @@ public class ClientKPI : MonoBehaviour
             }
             else
             {
+                this.GetIUUResult = this.GetIUUResult ?? new List<Hashtable>();
                 setCheckMessage("IUU集計データ", "データ取得に失敗しました。", "OK", new CheckDelegate(() =>
                 {
                     NowStep = KPISteps.UseKPI;
@@ -564,6 +565,7 @@ public class ClientKPI : MonoBehaviour
             }
             else
             {
+                this.GetDAUResult = this.GetDAUResult ?? new List<Hashtable>();
                 setCheckMessage("DAU集計データ", "データ取得に失敗しました。", "OK", new CheckDelegate(() =>
                 {
                     NowStep = KPISteps.UseKPI;
@@ -663,6 +665,7 @@ public class ClientKPI : MonoBehaviour
             }
             else
             {
+                this.GetPurchaseUUResult = this.GetPurchaseUUResult ?? new List<Hashtable>();
                 setCheckMessage("課金UU集計データ", "データ取得に失敗しました。", "OK", new CheckDelegate(() =>
                 {
                     NowStep = KPISteps.UseKPI;
@@ -775,6 +778,7 @@ public class ClientKPI : MonoBehaviour
             }
             else
             {
+                this.GetDailySalesResult = this.GetDailySalesResult ?? new List<Hashtable>();
                 setCheckMessage("日別売り上げ集計データ", "データ取得に失敗しました。", "OK", new CheckDelegate(() =>
                 {
                     NowStep = KPISteps.UseKPI;
@@ -878,6 +882,7 @@ public class ClientKPI : MonoBehaviour
             }
             else
             {
+                this.GetMonthlySalesResult = this.GetMonthlySalesResult ?? new List<Hashtable>();
                 setCheckMessage("月別売り上げ集計データ", "データ取得に失敗しました。", "OK", new CheckDelegate(() =>
                 {
                     NowStep = KPISteps.UseKPI;
@@ -977,6 +982,7 @@ public class ClientKPI : MonoBehaviour
             }
             else
             {
+                this.GetMusicInfoResult = this.GetMusicInfoResult ?? new List<Hashtable>();
                 setCheckMessage("楽曲関連情報集計データ", "データ取得に失敗しました。", "OK", new CheckDelegate(() =>
                 {
                     NowStep = KPISteps.UseKPI;

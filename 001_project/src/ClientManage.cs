@@ -21,10 +21,10 @@ public class ClientManage : MonoBehaviour
 		new List<KeyValuePair<VersionControl.SERVER_TYPE, string>>()
 	{
 		new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Local, "http://localhost:52580/api"),
-		new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Dev, "http://dev-manage.example/api"),
-		new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Qa, "http://qa-manage.example/api"),
-		new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Deploy, "http://deploy-manage.example/api"),
-		new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Real, "http://real-manage.example/api"),
+		new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Dev, "https://dev-manage.example/api"),
+		new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Qa, "https://qa-manage.example/api"),
+		new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Deploy, "https://deploy-manage.example/api"),
+		new KeyValuePair<VersionControl.SERVER_TYPE, string>(VersionControl.SERVER_TYPE.Real, "https://real-manage.example/api"),
 	};
 	
 	static private readonly GUILayoutOption[] ButtonOptions = new GUILayoutOption[] { GUILayout.MinWidth(200), GUILayout.MinHeight(20) };
@@ -771,6 +771,16 @@ public class ClientManage : MonoBehaviour
 	
 	void getMasterData()
 	{
+		int version = 0;
+		if (int.TryParse(MasterCheckSelectedVersion, out version) == false)
+		{
+			setCheckMessage("マスタチェック", "不適切な文字列が含まれています。\n\n-> Selected Version", "OK", () =>
+			{
+				NowStep = ManageSteps.UseManage;
+			});
+			return;
+		}
+		
 		NowStep = ManageSteps.Wait;
 		
 		client.command.Manage.getMasterData((handle) =>
@@ -805,6 +815,7 @@ public class ClientManage : MonoBehaviour
 				}
 				else
 				{
+					MasterCheckDatasList = null;
 					setCheckMessage("マスタチェック", "データがありません。", "OK", () =>
 					{
 						NowStep = ManageSteps.UseManage;
@@ -813,13 +824,14 @@ public class ClientManage : MonoBehaviour
 			}
 			else
 			{
+				MasterCheckDatasList = null;
 				setCheckMessage("マスタチェック", "データ取得に失敗しました。", "OK", () =>
 				{
 					NowStep = ManageSteps.UseManage;
 				});
 			}
 		},
-		int.Parse(MasterCheckSelectedVersion),
+		version,
 		MasterCheckNamesList[MasterCheckNameIndex],
 		MasterCheckDataIndexSelected * Max_Data_Count,
 		Max_Data_Count);

@@ -491,9 +491,7 @@ namespace com.quaretra.project.app.control.contents
 								LoadingIndicator.Active ();
 								MessageControl.GetMessageList (true, result => {
 										LoadingIndicator.Complete ();
-										if (result == API_RESULT.Ok) {
-												OpenPopup (tag);
-										}
+										OpenPopup (tag);
 								});
 						}
 						else {

@@ -657,13 +657,13 @@ namespace com.quaretra.project.app.control.contents
                     // from the same LastHeadphoneChargeMs.
                     var term = nextChargeMs - LastHeadphoneChargeMs; // 충전주기ms
                     var past = now - LastHeadphoneChargeMs; // 흘러간시간ms
-                    // Whole terms elapsed, with integer division. Example: term 300,000 and past
-                    // 700,000 give count 2, leaving 100,000 ms toward the next charge.
-                    var count = (int)(past / term);
+                    // Whole terms elapsed, with integer division, up to what reaches
+                    // MaxRechagableHeadphone. Example: term 300,000 and past 700,000 give count 2,
+                    // leaving 100,000 ms toward the next charge.
+                    var count = Math.Min((int)(past / term), MaxRechagableHeadphone - Headphone);
                     var headphone = Headphone + count;
-                    // All elapsed terms are credited as free tickets at once. The count is not
-                    // clamped to MaxRechagableHeadphone, so a long absence can push the total past
-                    // the recharge cap.
+                    // All elapsed terms are credited as free tickets at once, so a long absence
+                    // fills the tickets up to the recharge cap.
                     FreeHeadphone += count;
                     // headphone is the total after this credit. Below the cap, the timer keeps
                     // running, and the leftover part of a term is kept.

@@ -60,14 +60,16 @@ namespace com.quaretra.project.app.view.scene
 
             this.scroller.Delegate = this;
 
-            // Jumps reported by the scroller raise PageJumpComplete only when they land on a page
-            // other than pageIndex.
+            // Jumps reported by the scroller, a swipe's snap among them, move pageIndex, and raise
+            // PageJumpComplete only when they land on a page other than pageIndex.
             this.scroller.pageJumpComplete = delegate(EnhancedScroller scroller, int cellIndex, int dataIndex)
             {
                 if (this.pageIndex == dataIndex)
                 {
                     return;
                 }
+
+                this.pageIndex = dataIndex;
 
                 if (this.PageJumpComplete != null)
                 {
