@@ -20,6 +20,7 @@ namespace Server
 
         private readonly HttpListener listener = new HttpListener();
         private readonly object gate = new object();
+        private readonly List<string> log = new List<string>();
 
         public StandInServer(int port, string dataFile)
         {
@@ -32,8 +33,17 @@ namespace Server
 
         public JObject State { get; private set; }
 
-        /// <summary>The line logged for each request served, in order.</summary>
-        public List<string> Log { get; } = new List<string>();
+        /// <summary>A copy of the line logged for each request served, in order.</summary>
+        public List<string> Log
+        {
+            get
+            {
+                lock (gate)
+                {
+                    return new List<string>(log);
+                }
+            }
+        }
 
         public void Start()
         {
@@ -79,7 +89,7 @@ namespace Server
             string line = String.Format("{0} {1} -> {2}", context.Request.HttpMethod, context.Request.Url.AbsolutePath, reply.code);
             lock (gate)
             {
-                Log.Add(line);
+                log.Add(line);
             }
             Console.WriteLine(line);
             byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply));
