@@ -36,7 +36,7 @@ namespace com.quaretra.project.app.view.ingame
         {
             public int StartIndex;
             public int MaxNum;
-            public SpecialNoteResourceData(int s, int m) { this.StartIndex = s; this.MaxNum = m; }
+            public SpecialNoteResourceData(int startIndex, int maxNum) { this.StartIndex = startIndex; this.MaxNum = maxNum; }
         }
 
         [System.Serializable]
@@ -206,7 +206,7 @@ namespace com.quaretra.project.app.view.ingame
         UIAtlas.Sprite GuideGemSprite;
         const float GUIDE_ALPHA_START = 0.3f;
         const float GUIDE_ALPHA_LAST = 0.8f;
-        const float GUIDE_ALPHA_LENTH = GUIDE_ALPHA_LAST - GUIDE_ALPHA_START;
+        const float GUIDE_ALPHA_LENGTH = GUIDE_ALPHA_LAST - GUIDE_ALPHA_START;
         const float GUIDE_ALPHA_END = 1.0f;
 
         //スコア表示
@@ -499,13 +499,13 @@ namespace com.quaretra.project.app.view.ingame
             public UINumber High;
             public UINumber Low;
 
-            public void Set( float v )
+            public void Set( float fps )
             {
                 // This splits fps into whole and hundredths. For example, 59.87 gives 59 and 86,
                 // because float error truncates the fraction. Negative input is not defined for
                 // the uint casts.
-                uint high = ( uint )v;
-                uint low = ( uint )( ( v - high ) * 100.0f );
+                uint high = ( uint )fps;
+                uint low = ( uint )( ( fps - high ) * 100.0f );
                 this.High.Value = high;
                 this.Low.Value = low;
             }
@@ -530,8 +530,7 @@ namespace com.quaretra.project.app.view.ingame
             }
             else
             {
-                float time = Time.time;
-                if ( !gaugeAction.Play( value, time ) )
+                if ( !gaugeAction.Play( value, Time.time ) )
                 {
                     gauge.Value = gaugeAction.Value;
                 }
@@ -563,7 +562,7 @@ namespace com.quaretra.project.app.view.ingame
                 this.Guides[ loop ].sprite.alpha = 0.0f;
             }
 
-            // Init Animtion
+            // Init Animation
             this.GuideSprite = this.ObjectAtlas.GetSprite( "note_guide 01" );
             this.GuideGemSprite = this.ObjectAtlas.GetSprite( "gem_guide 01" );
             
@@ -584,10 +583,9 @@ namespace com.quaretra.project.app.view.ingame
             this.TouchTrackOutAnimState = new AnimationState[ this.TouchTracks.Length ];
             for ( int loop = 0, max = this.TouchTracks.Length; loop < max; ++loop )
             {
-                // Every touch track must have a clip named TouchTrackOut. Its fade plays at speed
-                // 10, the same value as the left ball period constant.
+                // Every touch track must have a clip named TouchTrackOut. Its fade plays at speed 10.
                 this.TouchTrackOutAnimState[ loop ] = this.TouchTracks[ loop ].animation[ this.TouchTrackOut.name ];
-                this.TouchTrackOutAnimState[ loop ].speed = IngameRenderer.SideBallAnimTime_L;
+                this.TouchTrackOutAnimState[ loop ].speed = 10.0f;
             }
 
             this.SideBallSprites = new FastArray<UIAtlas.Sprite>( this.SideBallSprNames.Length );
@@ -608,10 +606,10 @@ namespace com.quaretra.project.app.view.ingame
 
             // Judgeの演出クリップから, ステートを設定
             this.JudgeCardFxAnimState = new AnimationState[ this.JudgeCardFxAnim.Length ];
-            for ( int cunt = 0; cunt < this.JudgeCardFxAnim.Length; cunt++ )
+            for ( int loop = 0; loop < this.JudgeCardFxAnim.Length; loop++ )
             {
-                AnimationClip clip = this.JudgeCardFxAnim[ cunt ];
-                this.JudgeCardFxAnimState[ cunt ] = this.JudgeCardFxBase.animation[ clip.name ];
+                AnimationClip clip = this.JudgeCardFxAnim[ loop ];
+                this.JudgeCardFxAnimState[ loop ] = this.JudgeCardFxBase.animation[ clip.name ];
             }
 
             {
@@ -638,38 +636,38 @@ namespace com.quaretra.project.app.view.ingame
                     }
                 }
 
-                UISpriteColor[] sc = base.GetComponentsInChildren<UISpriteColor>( true );
-                for ( int loop = 0, max = sc.Length; loop < max; ++loop )
+                UISpriteColor[] spriteColors = base.GetComponentsInChildren<UISpriteColor>( true );
+                for ( int loop = 0, max = spriteColors.Length; loop < max; ++loop )
                 {
-                    if ( sc[ loop ] )
+                    if ( spriteColors[ loop ] )
                     {
-                        if ( !sc[ loop ].IsInited )
+                        if ( !spriteColors[ loop ].IsInited )
                         {
-                            sc[ loop ].Init();
+                            spriteColors[ loop ].Init();
                         }
                     }
                 }
 
-                UISpriteColorGroup[] scg = base.GetComponentsInChildren<UISpriteColorGroup>( true );
-                for ( int loop = 0, max = scg.Length; loop < max; ++loop )
+                UISpriteColorGroup[] spriteColorGroups = base.GetComponentsInChildren<UISpriteColorGroup>( true );
+                for ( int loop = 0, max = spriteColorGroups.Length; loop < max; ++loop )
                 {
-                    if ( scg[ loop ] )
+                    if ( spriteColorGroups[ loop ] )
                     {
-                        if ( !scg[ loop ].IsInited )
+                        if ( !spriteColorGroups[ loop ].IsInited )
                         {
-                            scg[ loop ].Init();
+                            spriteColorGroups[ loop ].Init();
                         }
                     }
                 }
 
-                UISpriteFrame[] sf = base.GetComponentsInChildren<UISpriteFrame>( true );
-                for ( int loop = 0, max = sf.Length; loop < max; ++loop )
+                UISpriteFrame[] spriteFrames = base.GetComponentsInChildren<UISpriteFrame>( true );
+                for ( int loop = 0, max = spriteFrames.Length; loop < max; ++loop )
                 {
-                    if ( sf[ loop ] )
+                    if ( spriteFrames[ loop ] )
                     {
-                        if ( !sf[ loop ].IsInited )
+                        if ( !spriteFrames[ loop ].IsInited )
                         {
-                            sf[ loop ].Init();
+                            spriteFrames[ loop ].Init();
                         }
                     }
                 }
@@ -684,18 +682,18 @@ namespace com.quaretra.project.app.view.ingame
         {
             this.RebuildArr( this.NoteCoolbombs, false );
             this.TargetBarAnimObj.Rebuild( this.TargetBarAnimObj.gameObject, false );
-            for ( int cunt = 0; cunt < this.Judges.Length; cunt++ )
+            for ( int loop = 0; loop < this.Judges.Length; loop++ )
             {
-                JudgeFx jf = this.Judges[ cunt ];
+                JudgeFx jf = this.Judges[ loop ];
                 jf.Text.Rebuild( jf.Text.gameObject, false );
                 if ( null != jf.Combo.gameObject )
                 {
                     jf.Combo.Rebuild( jf.Combo.gameObject, false );
                 }
             }
-            for ( int cunt = 0; cunt < this.JudgeCardFxs.Length; cunt++ )
+            for ( int loop = 0; loop < this.JudgeCardFxs.Length; loop++ )
             {
-                this.JudgeCardFxs[ cunt ].Rebuild( this.JudgeCardFxs[ cunt ].gameObject, false );
+                this.JudgeCardFxs[ loop ].Rebuild( this.JudgeCardFxs[ loop ].gameObject, false );
             }
             this.JudgeCardFxBase.Rebuild( this.JudgeCardFxBase.gameObject, false );
             this.RebuildArr( this.TouchTracks, false );
@@ -713,8 +711,7 @@ namespace com.quaretra.project.app.view.ingame
 
             this.GaugeSiren.Rebuild( false );
 
-            CardBonusData _CardBonus = this.CardBonus;
-            _CardBonus.Obj.Rebuild( false );
+            this.CardBonus.Obj.Rebuild( false );
 
             if ( null != this.TopMissionBase.gameObject )
             {
@@ -748,18 +745,18 @@ namespace com.quaretra.project.app.view.ingame
             }
             this.HideArr( this.NoteCoolbombs, true );
             this.TargetBarAnimObj.AnimationPlayAndShow( false );
-            for ( int cunt = 0; cunt < this.Judges.Length; cunt++ )
+            for ( int loop = 0; loop < this.Judges.Length; loop++ )
             {
-                JudgeFx jf = this.Judges[ cunt ];
+                JudgeFx jf = this.Judges[ loop ];
                 jf.Text.AnimationPlayAndShow( false );
                 if ( null != jf.Combo.gameObject )
                 {
                     jf.Combo.AnimationPlayAndShow( false );
                 }
             }
-            for ( int cunt = 0; cunt < this.JudgeCardFxs.Length; cunt++ )
+            for ( int loop = 0; loop < this.JudgeCardFxs.Length; loop++ )
             {
-                this.JudgeCardFxs[ cunt ].gameObject.SetActive( false );
+                this.JudgeCardFxs[ loop ].gameObject.SetActive( false );
             }
             this.JudgeCardFxBase.AnimationPlayAndShow( false );
 
@@ -935,9 +932,8 @@ namespace com.quaretra.project.app.view.ingame
             // beat01 = 1.0 on frame 11 and not on 12, which belongs to the next set. For example,
             // beat01 0.5 gives frame 5.
             int index = originalIndex + ( int )( 11.99f * beat01 );
-            Vector2 size = note.RenderSize2d;
             UIBatchSprite.DefaultSpriteCache cache = ( UIBatchSprite.DefaultSpriteCache )this.NoteBatchSprite.RenderSprite( sortOrder );
-            cache.UpdatePosition( note.Pos2d, size, this.NoteBatchSprite.SpriteDefaultPivot );
+            cache.UpdatePosition( note.Pos2d, note.RenderSize2d, this.NoteBatchSprite.SpriteDefaultPivot );
             if ( cache.sprIdx != index )
             {
                 cache.UpdateUV( this.NoteBatchSprite, index );
@@ -1067,11 +1063,11 @@ namespace com.quaretra.project.app.view.ingame
             }
 
             float alpha = 0.0f;
-            if ( 1.0f >= note.PosAccel01 ) // 演出時間中
+            if ( GUIDE_ALPHA_END >= note.PosAccel01 ) // 演出時間中
             {
                 // Alpha ramps from 0 at PosAccel01 0.3 up to 1 at 0.8, then holds at 1 until 1.0,
                 // and is 0 after that. For example, 0.55 gives 0.5.
-                float t = ( Mathf.Min( note.PosAccel01, GUIDE_ALPHA_LAST ) - GUIDE_ALPHA_START ) / ( GUIDE_ALPHA_LENTH );
+                float t = ( Mathf.Min( note.PosAccel01, GUIDE_ALPHA_LAST ) - GUIDE_ALPHA_START ) / ( GUIDE_ALPHA_LENGTH );
                 alpha = Mathf.Lerp( 0.0f, 1.0f, t );
             }
 
@@ -1113,7 +1109,7 @@ namespace com.quaretra.project.app.view.ingame
         {
             // Judgement values above 0 trigger the burst. A long note bursts only on its first
             // hit, so a hold doesn't restart the burst every frame.
-            if ( 0 < note.Judge )
+            if ( IngameView.JUDGEMENT.Miss < note.Judge )
             {
                 UICache cool = this.NoteCoolbombs[ note.ChannelId ];
                 if ( note.IsLongNote )
@@ -1130,15 +1126,15 @@ namespace com.quaretra.project.app.view.ingame
             }
         }
 
-        public void RenderLongCoolbomb( bool on, int l, int r )
+        public void RenderLongCoolbomb( bool on, int leftChannelId, int rightChannelId )
         {
             if ( this.TargetBarAnimObj.animation.isPlaying != on )
             {
                 this.TargetBarAnimObj.AnimationPlayAndShow( on );
             }
 
-            this.RenderLongCoolbombTouch( l );
-            this.RenderLongCoolbombTouch( r );
+            this.RenderLongCoolbombTouch( leftChannelId );
+            this.RenderLongCoolbombTouch( rightChannelId );
         }
 
         void RenderLongCoolbombTouch( int channelId )
@@ -1149,9 +1145,8 @@ namespace com.quaretra.project.app.view.ingame
             }
 
             UICache cool = this.NoteCoolbombs[ channelId ];
-            // GUIDE_ALPHA_START (0.3) also serves here as a normalized-time limit: a held lane
-            // restarts its burst only after 30% of the clip has played, or once it has stopped.
-            if ( !cool.animation.isPlaying || IngameRenderer.GUIDE_ALPHA_START < cool.defaultAnimState.normalizedTime )
+            // A held lane restarts its burst only after 30% of the clip has played, or once it has stopped.
+            if ( !cool.animation.isPlaying || 0.3f < cool.defaultAnimState.normalizedTime )
             {
                 cool.AnimationPlayAndShow( true );
             }
@@ -1164,9 +1159,9 @@ namespace com.quaretra.project.app.view.ingame
                 return;
             }
 
-            for ( int cunt = 0; cunt < this.Judges.Length; cunt++ )
+            for ( int loop = 0; loop < this.Judges.Length; loop++ )
             {
-                JudgeFx jf = this.Judges[ cunt ];
+                JudgeFx jf = this.Judges[ loop ];
                 jf.Text.AnimationPlayAndShow( false );
                 if ( null != jf.Combo.gameObject )
                 {
@@ -1203,11 +1198,11 @@ namespace com.quaretra.project.app.view.ingame
                     int currentCardTier = IngameView.CurrentCardTier + 1;
                     UICache judgeCardFx = this.JudgeCardFxs[ currentCardTier ];
                     judgeCardFx.gameObject.SetActive( true );
-                    for ( int cunt = 0; cunt < this.JudgeCardFxs.Length; cunt++ )
+                    for ( int loop = 0; loop < this.JudgeCardFxs.Length; loop++ )
                     {
-                        if ( this.JudgeCardFxs[ cunt ].gameObject != judgeCardFx.gameObject )
+                        if ( this.JudgeCardFxs[ loop ].gameObject != judgeCardFx.gameObject )
                         {
-                            this.JudgeCardFxs[ cunt ].gameObject.SetActive( false );
+                            this.JudgeCardFxs[ loop ].gameObject.SetActive( false );
                         }
                     }
                     this.JudgeCardFxBase.ChangeAnimByClipAndState(
@@ -1221,10 +1216,9 @@ namespace com.quaretra.project.app.view.ingame
 
         public void RenderCardBonus( com.quaretra.project.app.view.scene.IngameView.Note note, uint cardBonus )
         {
-            CardBonusData _CardBonus = this.CardBonus;
-            _CardBonus.Num.Value = cardBonus;
-            _CardBonus.Color.ForceUpdate( this.CurrentTierColorFont );
-            _CardBonus.Obj.AnimationPlayAndShow( true );
+            this.CardBonus.Num.Value = cardBonus;
+            this.CardBonus.Color.ForceUpdate( this.CurrentTierColorFont );
+            this.CardBonus.Obj.AnimationPlayAndShow( true );
         }
 
         public void RenderTopView( int score )
@@ -1275,7 +1269,7 @@ namespace com.quaretra.project.app.view.ingame
         public void PlayRaveComplete( int raveBonus )
         {
             // Negative bonuses are clamped to 0 before the uint cast.
-            uint _raveBonus = ( uint )( ( 0 < raveBonus ) ? raveBonus : 0 );
+            uint bonus = ( uint )( ( 0 < raveBonus ) ? raveBonus : 0 );
 
             if ( this.TopScoreBase.gameObject )
             {
@@ -1286,7 +1280,7 @@ namespace com.quaretra.project.app.view.ingame
                 this.TopScoreRaveBonusBase.AnimationPlayAndShow( true );
                 if ( this.TopScoreRaveBonus )
                 {
-                    this.TopScoreRaveBonus.Value = _raveBonus;
+                    this.TopScoreRaveBonus.Value = bonus;
                 }
             }
         }
@@ -1403,9 +1397,9 @@ namespace com.quaretra.project.app.view.ingame
             this.HideTopRaveBonus( true );
         }
 
-        public void CheckVisible( UICache co )
+        public void CheckVisible( UICache cache )
         {
-            co.AnimationAutoHide();
+            cache.AnimationAutoHide();
         }
 
         public void RebuildArr( UICache[] arr, bool visible )
@@ -1478,21 +1472,21 @@ namespace com.quaretra.project.app.view.ingame
             }
 
             // 再生されている演出の表示を行い, 終了されたものは 非表示にしていきます
-            for ( int cunt = 0; cunt < this.Judges.Length; cunt++ )
+            for ( int loop = 0; loop < this.Judges.Length; loop++ )
             {
-                JudgeFx jf = this.Judges[ cunt ];
+                JudgeFx jf = this.Judges[ loop ];
                 jf.Text.AnimationAutoHide();
             }
             this.JudgeCardFxBase.AnimationAutoHide();
-            // Entries 1 to 3 are tested by fixed index, so Judges needs at least 4 entries. The
+            // Good, Perfect and SuperPerfect are tested by index, so Judges needs at least 4 entries. The
             // combo is hidden once none of these three texts is showing.
-            if ( !this.Judges[ 1 ].Text.gameObject.activeSelf &&
-                !this.Judges[ 2 ].Text.gameObject.activeSelf &&
-                !this.Judges[ 3 ].Text.gameObject.activeSelf )
+            if ( !this.Judges[ ( int )IngameView.JUDGEMENT.Good ].Text.gameObject.activeSelf &&
+                !this.Judges[ ( int )IngameView.JUDGEMENT.Perfect ].Text.gameObject.activeSelf &&
+                !this.Judges[ ( int )IngameView.JUDGEMENT.SuperPerfect ].Text.gameObject.activeSelf )
             { // JUST以下は、判定表示が終わっていれば、 常に非表示にしておきたい
-                for ( int cunt = 0; cunt < this.Judges.Length; cunt++ )
+                for ( int loop = 0; loop < this.Judges.Length; loop++ )
                 {
-                    JudgeFx jf = this.Judges[ cunt ];
+                    JudgeFx jf = this.Judges[ loop ];
                     if ( null != jf.Combo.gameObject )
                     {
                         jf.Combo.AnimationPlayAndShow( false );
@@ -1571,8 +1565,8 @@ namespace com.quaretra.project.app.view.ingame
         {
             if ( this.TopScoreAnim )
             {
-                float time = Time.time - this.TopScoreAnimStart;
-                float rate = time / this.TopScoreAnimDelayTime;
+                float elapsed = Time.time - this.TopScoreAnimStart;
+                float rate = elapsed / this.TopScoreAnimDelayTime;
                 float current = Mathf.Clamp01( rate );
                 // This goes from Origin to Target over TopScoreAnimDelayTime. For example, 1000 to
                 // 2000 at rate 0.5 shows 1500. A lower Target counts down, and a negative result
@@ -1690,8 +1684,7 @@ namespace com.quaretra.project.app.view.ingame
                 return;
             }
 
-            bool enable = ( 0 < value );
-            if ( enable )
+            if ( 0 < value )
             {
                 this.TopScoreText.gameObject.SetActive( true );
                 this.TopMissionBase.gameObject.SetActive( true );
@@ -1736,9 +1729,9 @@ namespace com.quaretra.project.app.view.ingame
             // Displacement goes from full power down to 0 along (remaining/total)^accel. It flips
             // sign each frame, so the shake runs at the frame rate. For example, halfway with
             // accel 2 gives 0.25 of the power.
-            float sec = ( this.MissShakeAnimSecRemain / this.MissShakeAnimSec );
-            float accel = Mathf.Pow( sec, this.MissShakeAnimAccel );
-            float posX = accel * this.MissShakeAnimPower;
+            float remainRate = ( this.MissShakeAnimSecRemain / this.MissShakeAnimSec );
+            float falloff = Mathf.Pow( remainRate, this.MissShakeAnimAccel );
+            float posX = falloff * this.MissShakeAnimPower;
 
             Vector3 localPos = this.MissShakeAnimTrans.localPosition;
             localPos.x = ( 0 <= localPos.x ) ? -posX : posX;
@@ -1776,13 +1769,13 @@ namespace com.quaretra.project.app.view.ingame
                 this.CardAtlasSprites.Add( this.CardAtlas.GetSprite( sb.ToString() ) );
             }
         }
-        public void LoadTierSprites( int cardCount )
+        public void LoadTierSprites( int tierCount )
         {
             StringBuilder sb = new StringBuilder( 16 );
             sb.Append( 'g' );
 
-            this.TierAtlasSprites = new FastArray<UIAtlas.Sprite>( cardCount );
-            for ( int loop = 0; loop < cardCount; ++loop )
+            this.TierAtlasSprites = new FastArray<UIAtlas.Sprite>( tierCount );
+            for ( int loop = 0; loop < tierCount; ++loop )
             {
                 sb.Length = 1;
                 sb.Append( loop.ToString( "D1" ) );
