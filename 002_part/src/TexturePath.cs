@@ -23,11 +23,11 @@ public struct TexturePath {
 		rawTexture = path.rawTexture;
 	}
 
-	public bool IsUsingDownloadPath { get { return !(null == downloadPath); } }
+	public bool IsUsingDownloadPath { get { return null != downloadPath; } }
 	public string Url { get { return Ext.Unity3D.Cdn.WWWFile_DownloadPathExternalInterface.Url(downloadPath); } }
 	public string FilePath { get { return Ext.Unity3D.Cdn.WWWFile_DownloadPathExternalInterface.FilePath(downloadPath); } }
 	public string Version { get { return Ext.Unity3D.Cdn.WWWFile_DownloadPathExternalInterface.Version(downloadPath); } }
-	public bool IsBuildIn { get { return Ext.Unity3D.Cdn.WWWFile_DownloadPathExternalInterface.IsBuiltIn(downloadPath); } }
+	public bool IsBuiltIn { get { return Ext.Unity3D.Cdn.WWWFile_DownloadPathExternalInterface.IsBuiltIn(downloadPath); } }
 	public bool IsLinked { get { return Ext.Unity3D.Cdn.WWWFile_DownloadPathExternalInterface.IsLinked(downloadPath); } }
 	public Ext.Unity3D.Cdn.WWWFile.Location[] Locations { get { return Ext.Unity3D.Cdn.WWWFile_DownloadPathExternalInterface.Locations(downloadPath); } }
 

@@ -42,7 +42,7 @@ public static class UIExtension {
 					gen.isAutoVisible = true;
 				}
 
-				Ext.Unity3D.Cdn.WWWFile.OnResultCallback failCallback = (r) => {
+				Ext.Unity3D.Cdn.WWWFile.OnResultCallback onResult = (r) => {
 					// Ignores results for a destroyed widget or a superseded request.
 					if (tex && genValue == gen.value) {
 						if (r.Value.IsSucceed) {
@@ -69,7 +69,7 @@ public static class UIExtension {
 					}
 				};
 
-				return Load(gen, path, failCallback);
+				return Load(gen, path, onResult);
 			} else if (null != path.DefaultTexture) {
 				SetTextureFromBuiltIn(tex, path.DefaultTexture, isMakePixelPerfect, isAutoVisible);
 			}

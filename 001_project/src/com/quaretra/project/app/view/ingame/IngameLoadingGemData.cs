@@ -27,9 +27,9 @@ namespace com.quaretra.project.app.view.ingame
     	/// </summary>
     	public static IngameLoadingGemData	Parse( string jsonString )
     {
-		IngameLoadingGemData p = new IngameLoadingGemData();
-		p.Items = JsonConvert.DeserializeObject<Item[]>(jsonString );
-		return p;
+		IngameLoadingGemData data = new IngameLoadingGemData();
+		data.Items = JsonConvert.DeserializeObject<Item[]>(jsonString );
+		return data;
 	}
 
 
