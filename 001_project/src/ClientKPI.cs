@@ -322,14 +322,14 @@ public class ClientKPI : MonoBehaviour
     /// single-button message passes only the first pair. This sets NowStep, so whatever the caller
     /// was drawing stops on the next pass.
     /// </summary>
-    private void setCheckMessage(string title, string message, string selectLabel1 = null, CheckDelegate selectDelegate1 = null, string selectLabel2 = null, CheckDelegate selectDelegate2 = null)
+    private void setCheckMessage(string title, string message, string yesLabel = null, CheckDelegate yesDelegate = null, string noLabel = null, CheckDelegate noDelegate = null)
     {
         this.CheckTitle = title;
         this.CheckMessage = message;
-        this.CheckYesLabel = selectLabel1;
-        this.CheckYesDelegate = selectDelegate1;
-        this.CheckNoLabel = selectLabel2;
-        this.CheckNoDelegate = selectDelegate2;
+        this.CheckYesLabel = yesLabel;
+        this.CheckYesDelegate = yesDelegate;
+        this.CheckNoLabel = noLabel;
+        this.CheckNoDelegate = noDelegate;
 
         NowStep = KPISteps.DisplayCheckMessage;
     }
@@ -448,14 +448,14 @@ public class ClientKPI : MonoBehaviour
             if (handle.code == 0)
             {
                 // A success code is assumed to come with a result object that contains the list
-                // key. If the key is missing, br is null and the query throws inside the callback.
+                // key. If the key is missing, rows is null and the query throws inside the callback.
                 var result = handle.response.result as JObject;
-                var obj = result.ToObject<Hashtable>();
-                var br = obj["GetIUUList"] as JArray;
+                var table = result.ToObject<Hashtable>();
+                var rows = table["GetIUUList"] as JArray;
                 // Each list entry carries its row as a JSON string under "Context". That string is
                 // parsed a second time into a Hashtable, and the rows are ordered by their "Date"
                 // value.
-                this.GetIUUResult = br.ToObject<List<Hashtable>>()
+                this.GetIUUResult = rows.ToObject<List<Hashtable>>()
                     .Select(x => x["Context"].ToString())
                     .Select(x => JsonConvert.DeserializeObject<Hashtable>(x))
                     .OrderBy(x => x["Date"])
@@ -553,9 +553,9 @@ public class ClientKPI : MonoBehaviour
             if (handle.code == 0)
             {
                 var result = handle.response.result as JObject;
-                var obj = result.ToObject<Hashtable>();
-                var br = obj["GetDAUList"] as JArray;
-                this.GetDAUResult = br.ToObject<List<Hashtable>>()
+                var table = result.ToObject<Hashtable>();
+                var rows = table["GetDAUList"] as JArray;
+                this.GetDAUResult = rows.ToObject<List<Hashtable>>()
                     .Select(x => x["Context"].ToString())
                     .Select(x => JsonConvert.DeserializeObject<Hashtable>(x))
                     .OrderBy(x => x["Date"])
@@ -653,9 +653,9 @@ public class ClientKPI : MonoBehaviour
             if (handle.code == 0)
             {
                 var result = handle.response.result as JObject;
-                var obj = result.ToObject<Hashtable>();
-                var br = obj["GetPurchaseUUList"] as JArray;
-                this.GetPurchaseUUResult = br.ToObject<List<Hashtable>>()
+                var table = result.ToObject<Hashtable>();
+                var rows = table["GetPurchaseUUList"] as JArray;
+                this.GetPurchaseUUResult = rows.ToObject<List<Hashtable>>()
                     .Select(x => x["Context"].ToString())
                     .Select(x => JsonConvert.DeserializeObject<Hashtable>(x))
                     .OrderBy(x => x["Date"])
@@ -758,9 +758,9 @@ public class ClientKPI : MonoBehaviour
             if (handle.code == 0)
             {
                 var result = handle.response.result as JObject;
-                var obj = result.ToObject<Hashtable>();
-                var br = obj["GetDailySalesList"] as JArray;
-                this.GetDailySalesResult = br.ToObject<List<Hashtable>>()
+                var table = result.ToObject<Hashtable>();
+                var rows = table["GetDailySalesList"] as JArray;
+                this.GetDailySalesResult = rows.ToObject<List<Hashtable>>()
                     .Select(x => x["Context"].ToString())
                     .Select(x => JsonConvert.DeserializeObject<Hashtable>(x))
                     .OrderBy(x => x["Date"])
@@ -772,7 +772,7 @@ public class ClientKPI : MonoBehaviour
                 this.GetDailySalesTotalSalesLabel = String.Format("{0}年{1}月 総売り上げ", this.GetDailySalesTargetYear, this.GetDailySalesTargetMonth);
                 // The total comes from the top-level "TotalSales" field beside the list, not from
                 // adding up the rows.
-                this.GetDailySalesTotalSales = obj["TotalSales"].ToString();
+                this.GetDailySalesTotalSales = table["TotalSales"].ToString();
 
                 NowStep = KPISteps.UseKPI;
             }
@@ -867,15 +867,15 @@ public class ClientKPI : MonoBehaviour
             if (handle.code == 0)
             {
                 var result = handle.response.result as JObject;
-                var obj = result.ToObject<Hashtable>();
-                var br = obj["GetMonthlySalesList"] as JArray;
-                this.GetMonthlySalesResult = br.ToObject<List<Hashtable>>()
+                var table = result.ToObject<Hashtable>();
+                var rows = table["GetMonthlySalesList"] as JArray;
+                this.GetMonthlySalesResult = rows.ToObject<List<Hashtable>>()
                     .Select(x => x["Context"].ToString())
                     .Select(x => JsonConvert.DeserializeObject<Hashtable>(x))
                     .OrderBy(x => x["Date"])
                     .ToList();
 
-                this.GetMonthlySalesTotalSales = obj["TotalSales"].ToString();
+                this.GetMonthlySalesTotalSales = table["TotalSales"].ToString();
                 this.GetMonthlySalesTotalSalesLabel = String.Format("{0}年 総売り上げ", this.GetMonthlySalesTargetYear);
 
                 NowStep = KPISteps.UseKPI;
@@ -970,9 +970,9 @@ public class ClientKPI : MonoBehaviour
             if (handle.code == 0)
             {
                 var result = handle.response.result as JObject;
-                var obj = result.ToObject<Hashtable>();
-                var br = obj["GetMusicInfoList"] as JArray;
-                this.GetMusicInfoResult = br.ToObject<List<Hashtable>>()
+                var table = result.ToObject<Hashtable>();
+                var rows = table["GetMusicInfoList"] as JArray;
+                this.GetMusicInfoResult = rows.ToObject<List<Hashtable>>()
                     .Select(x => x["Context"].ToString())
                     .Select(x => JsonConvert.DeserializeObject<Hashtable>(x))
                     .OrderBy(x => x["Date"])
@@ -1354,9 +1354,9 @@ public class ClientKPI : MonoBehaviour
     /// Maps hourly-report keys to column captions. An unknown key returns an empty caption, but its
     /// column is still drawn.
     /// </summary>
-    private string convertDisplayLabelByHourly(string checkStr)
+    private string convertDisplayLabelByHourly(string key)
     {
-        switch (checkStr)
+        switch (key)
         {
             case "00_Date":
                 return "日付";
@@ -1426,9 +1426,9 @@ public class ClientKPI : MonoBehaviour
     /// <summary>
     /// Any key without its own case falls back to 50, the same as the hour columns.
     /// </summary>
-    private int convertDataWidthByHourly(string checkStr)
+    private int convertDataWidthByHourly(string key)
     {
-        switch (checkStr)
+        switch (key)
         {
             case "00_Date":
                 return 100;
@@ -1495,9 +1495,9 @@ public class ClientKPI : MonoBehaviour
     /// Serves both the daily report (which has "00_Date") and the monthly report (which has
     /// "00_Month"). Both sort first because of their "00_" prefix.
     /// </summary>
-    private string convertDisplayLabelBySales(string checkStr)
+    private string convertDisplayLabelBySales(string key)
     {
-        switch (checkStr)
+        switch (key)
         {
             case "00_Date":
                 return "日付";
@@ -1529,11 +1529,11 @@ public class ClientKPI : MonoBehaviour
     }
 
     /// <summary>
-    /// Every key listed here is 85 wide. A key not listed falls back to 50.
+    /// Date and month are 100 wide, the other keys listed here 85. A key not listed falls back to 50.
     /// </summary>
-    private int convertDataWidthBySales(string checkStr)
+    private int convertDataWidthBySales(string key)
     {
-        switch (checkStr)
+        switch (key)
         {
             case "00_Date":
             case "00_Month":
@@ -1554,9 +1554,9 @@ public class ClientKPI : MonoBehaviour
         return 50;
     }
 
-    private string convertDisplayLabelByMusicInfo(string checkStr)
+    private string convertDisplayLabelByMusicInfo(string key)
     {
-        switch (checkStr)
+        switch (key)
         {
             case "00_MusicCode":
                 return "楽曲コード";
@@ -1585,9 +1585,9 @@ public class ClientKPI : MonoBehaviour
     /// <summary>
     /// Name columns are wider than the code and count columns. An unknown key falls back to 50.
     /// </summary>
-    private int convertDataWidthByMusicInfo(string checkStr)
+    private int convertDataWidthByMusicInfo(string key)
     {
-        switch (checkStr)
+        switch (key)
         {
             case "00_MusicCode":
             case "02_GroupCode":
@@ -1685,8 +1685,8 @@ public class ClientKPI : MonoBehaviour
         // month. It also catches February 29 in a non-leap year.
         try
         {
-            // Built only to see whether the constructor throws. The value itself is never used.
-            DateTime tryTargetDateTime = new DateTime(paramYear, paramMonth, paramDay);
+            // Built only to see whether the constructor throws.
+            new DateTime(paramYear, paramMonth, paramDay);
         }
         catch
         {
@@ -1727,8 +1727,7 @@ public class ClientKPI : MonoBehaviour
         if (DoUninstallSafeButton) {
           DoUninstall = DoUninstallSafeButton = false;
 
-          // Saved player preferences are wiped before the assets, so neither survives a partial
-          // uninstall.
+          // Saved player preferences are wiped first, then the downloaded assets.
           PlayerPrefs.DeleteAll();
 
           AssetControl.Uninstall();

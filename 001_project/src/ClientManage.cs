@@ -178,7 +178,7 @@ public class ClientManage : MonoBehaviour
 		MasterCheckDataIndexList = null;
 		MasterCheckDataIndexSelected = 0;
 		MasterCheckDataIndexDisplayed = 0;
-		MasterCheckDataDataIndexScrollVec = new Vector2();
+		MasterCheckDataIndexScrollVec = new Vector2();
 		AddItemIndexScrollVec = new Vector2();
 		AddItemUserName = string.Empty;
 		AddItemSubject = string.Empty;
@@ -286,17 +286,17 @@ public class ClientManage : MonoBehaviour
 	
 	private void setCheckMessage(string title,
 	                             string message,
-	                             string selectLabel1 = null,
-	                             CheckDelegate selectDelegate1 = null,
-	                             string selectLabel2 = null,
-	                             CheckDelegate selectDelegate2 = null)
+	                             string yesLabel = null,
+	                             CheckDelegate yesDelegate = null,
+	                             string noLabel = null,
+	                             CheckDelegate noDelegate = null)
 	{
 		CheckTitle = title;
 		CheckMessage = message;
-		CheckYesLabel = selectLabel1;
-		CheckYesDelegate = selectDelegate1;
-		CheckNoLabel = selectLabel2;
-		CheckNoDelegate = selectDelegate2;
+		CheckYesLabel = yesLabel;
+		CheckYesDelegate = yesDelegate;
+		CheckNoLabel = noLabel;
+		CheckNoDelegate = noDelegate;
 		
 		NowStep = ManageSteps.DisplayCheckMessage;
 	}
@@ -366,7 +366,7 @@ public class ClientManage : MonoBehaviour
 			getMaintenanceState();
 		}
 		
-		if (MaintenanceGetStateFlag == true)
+		if (MaintenanceGetStateFlag)
 		{
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("Now", rightLabelStyle);
@@ -416,7 +416,7 @@ public class ClientManage : MonoBehaviour
 							});
 						}
 						
-					}, (MaintenanceStateList[MaintenanceStateIndex] == "Maintenance" ? true : false));
+					}, MaintenanceStateList[MaintenanceStateIndex] == "Maintenance");
 					
 				}, "NO", () =>
 				{
@@ -440,7 +440,7 @@ public class ClientManage : MonoBehaviour
 				JObject jobj = (JObject)handle.response.result;
 				Hashtable currenthash = jobj.ToObject<Hashtable>();
 				
-				MaintenanceStateIndex = (bool.Parse(currenthash["IsMaintenance"].ToString()) == true) ? 1 : 0;
+				MaintenanceStateIndex = bool.Parse(currenthash["IsMaintenance"].ToString()) ? 1 : 0;
 				MaintenanceNowState = MaintenanceStateList[MaintenanceStateIndex];
 			}
 			else
@@ -501,9 +501,9 @@ public class ClientManage : MonoBehaviour
 			{
 				NowStep = ManageSteps.Wait;
 				
-				client.command.Manage.importMasterData((mhandle) =>
+				client.command.Manage.importMasterData((handle) =>
 				{
-					if (mhandle.code == 0)
+					if (handle.code == 0)
 					{
 						setCheckMessage("マスタコンバート", "インポートが完了しました。", "OK", () =>
 						{
@@ -585,8 +585,8 @@ public class ClientManage : MonoBehaviour
 		
 		if (GUILayout.Button("*Change Master Version", ButtonOptions))
 		{
-			int num = 0;
-			if (int.TryParse(MasterVersionUpdateSet, out num) == false)
+			int version = 0;
+			if (int.TryParse(MasterVersionUpdateSet, out version) == false)
 			{
 				setCheckMessage("マスタバージョン更新", "不適切な文字列が含まれています。\n\n-> Update Version", "OK", () =>
 				{
@@ -595,7 +595,7 @@ public class ClientManage : MonoBehaviour
 			}
 			else
 			{
-				setCheckMessage("マスタバージョン更新", "マスタバージョンを " + MasterVersionUpdateSet.ToString() + " に更新します。", "YES", () =>
+				setCheckMessage("マスタバージョン更新", "マスタバージョンを " + MasterVersionUpdateSet + " に更新します。", "YES", () =>
 				{
 					NowStep = ManageSteps.Wait;
 					
@@ -639,7 +639,7 @@ public class ClientManage : MonoBehaviour
 	private string[] MasterCheckDataIndexList { get; set; }
 	private int MasterCheckDataIndexSelected { get; set; }
 	private int MasterCheckDataIndexDisplayed { get; set; }
-	private Vector2 MasterCheckDataDataIndexScrollVec { get; set; }
+	private Vector2 MasterCheckDataIndexScrollVec { get; set; }
 	
 	void drawMasterCheck()
 	{
@@ -654,8 +654,8 @@ public class ClientManage : MonoBehaviour
 		
 		if (GUILayout.Button("Refresh Master Names", ButtonOptions))
 		{
-			int num = 0;
-			if (int.TryParse(MasterCheckSelectedVersion, out num) == false)
+			int version = 0;
+			if (int.TryParse(MasterCheckSelectedVersion, out version) == false)
 			{
 				setCheckMessage("マスタチェック", "不適切な文字列が含まれています。\n\n-> Selected Version", "OK", () =>
 				{
@@ -724,7 +724,7 @@ public class ClientManage : MonoBehaviour
 		
 		if (MasterCheckDatasList != null)
 		{
-			MasterCheckDataDataIndexScrollVec = GUILayout.BeginScrollView(MasterCheckDataDataIndexScrollVec);
+			MasterCheckDataIndexScrollVec = GUILayout.BeginScrollView(MasterCheckDataIndexScrollVec);
 			MasterCheckDataIndexSelected = GUILayout.Toolbar(MasterCheckDataIndexSelected, MasterCheckDataIndexList);
 			GUILayout.EndScrollView();
 			
@@ -890,8 +890,8 @@ public class ClientManage : MonoBehaviour
 		
 		if (GUILayout.Button("*Add Item", ButtonOptions))
 		{
-			int num = 0;
-			if (int.TryParse(AddItemQuantity, out num))
+			int quantity = 0;
+			if (int.TryParse(AddItemQuantity, out quantity))
 			{
 				var check = new StringBuilder();
 				check.Append("下記の内容でアイテムを付与します。").Append("\n\n");
@@ -899,7 +899,7 @@ public class ClientManage : MonoBehaviour
 				check.Append("Subject : ").Append(AddItemSubject).Append("\n");
 				check.Append("Description : ").Append(AddItemDescription).Append("\n");
 				check.Append("Item : ").Append(AddItemDefines[AddItemItemIndex]).Append("\n");
-				check.Append("Quantity : ").Append(AddItemQuantity.ToString());
+				check.Append("Quantity : ").Append(AddItemQuantity);
 				
 				setCheckMessage("アイテム付与", check.ToString(), "YES", () =>
 				{
@@ -913,7 +913,7 @@ public class ClientManage : MonoBehaviour
 						{
 							message = AddItemUserName + "\n\nへのアイテム付与が完了しました。";
 						}
-						else if (handle.code == -5002)
+						else if (handle.code == (int)Client.RESULT_CODES.ACCOUNT.NOTFOUND_USER)
 						{
 							message = AddItemUserName + "\n\nは存在しないユーザです。";
 						}
@@ -954,7 +954,7 @@ public class ClientManage : MonoBehaviour
 	{
 		public long UserId { get; set; }
 		public string UserName { get; set; }
-		public string EmaiilAddress { get; set; }
+		public string EmailAddress { get; set; }
 		public string AccountPassword { get; set; }
 		public string UpdateDateStr { get; set; }
 		
@@ -962,7 +962,7 @@ public class ClientManage : MonoBehaviour
 		{
 			UserId = long.Parse(hash["UserIdStr"].ToString());
 			UserName = hash["UserName"].ToString();
-			EmaiilAddress = hash["EmailAddress"].ToString();
+			EmailAddress = hash["EmailAddress"].ToString();
 			AccountPassword = hash["AccountPassword"].ToString();
 			UpdateDateStr = hash["UpdateDateStr"].ToString();
 		}
@@ -1027,13 +1027,13 @@ public class ClientManage : MonoBehaviour
 						JObject jobj = (JObject)handle.response.result;
 						Hashtable currenthash = jobj.ToObject<Hashtable>();
 						
-						var gui = (JArray)currenthash["GetUserInfo"];
+						var userInfos = (JArray)currenthash["GetUserInfo"];
 						
 						UserInfoList = new List<GetUserInfo>();
 						
-						if (gui.Count > 0)
+						if (userInfos.Count > 0)
 						{
-							UserInfoList = gui.Select(x =>
+							UserInfoList = userInfos.Select(x =>
 							{
 								var hash = x.ToObject<Hashtable>();
 								return new GetUserInfo(hash);
@@ -1070,20 +1070,20 @@ public class ClientManage : MonoBehaviour
 			
 			if (UserInfoList.Count > 0)
 			{
-				foreach (var gui in UserInfoList)
+				foreach (var userInfo in UserInfoList)
 				{
 					GUILayout.BeginHorizontal();
 					
 					if (GUILayout.Button("出力", GUILayout.MinWidth(100), GUILayout.MaxWidth(100), GUILayout.MinHeight(20)))
 					{
-						SearchUserOutputExcelUserId = gui.UserId;
+						SearchUserOutputExcelUserId = userInfo.UserId;
 					}
 					
-					GUILayout.TextField(gui.UserId.ToString(), GUILayout.MinWidth(200), GUILayout.MaxWidth(200));
-					GUILayout.TextField(gui.UserName, GUILayout.MinWidth(200), GUILayout.MaxWidth(200));
-					GUILayout.TextField(gui.EmaiilAddress, GUILayout.MinWidth(200), GUILayout.MaxWidth(200));
-					GUILayout.TextField(gui.AccountPassword, GUILayout.MinWidth(200), GUILayout.MaxWidth(200));
-					GUILayout.TextField(gui.UpdateDateStr, GUILayout.MinWidth(200), GUILayout.MaxWidth(200));
+					GUILayout.TextField(userInfo.UserId.ToString(), GUILayout.MinWidth(200), GUILayout.MaxWidth(200));
+					GUILayout.TextField(userInfo.UserName, GUILayout.MinWidth(200), GUILayout.MaxWidth(200));
+					GUILayout.TextField(userInfo.EmailAddress, GUILayout.MinWidth(200), GUILayout.MaxWidth(200));
+					GUILayout.TextField(userInfo.AccountPassword, GUILayout.MinWidth(200), GUILayout.MaxWidth(200));
+					GUILayout.TextField(userInfo.UpdateDateStr, GUILayout.MinWidth(200), GUILayout.MaxWidth(200));
 					
 					GUILayout.EndHorizontal();
 				}
