@@ -25,7 +25,7 @@ namespace com.quaretra.project.client.command
         public static NetworkHandler equip(Action<NetworkHandler> callback, long cardObjectID)
         {
             // Every request here passes false as the flag after the callback; StageComplete in
-            // Game is the one shown call that passes true.
+            // Game is the only call that passes true.
             return client.request((NetworkHandler handle) =>
             {
                 if (callback != null)

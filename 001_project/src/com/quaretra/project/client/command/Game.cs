@@ -43,22 +43,18 @@ namespace com.quaretra.project.client.command
         {
             return client.request((NetworkHandler handle) =>
             {
-                // Stays at 0 on failure, in which case Client.sessionID is left untouched from the
-                // previous stage.
-                long musicID = 0;
                 Challenge result = null;
                 if (handle.isSucceed)
                 {
                     JObject from = (JObject)handle.response.result;
                     StageStartResponse response = from.ToObject<StageStartResponse>();
-                    musicID = response.musicID;
                     result = response.challenge;
 
                     // The musicID the server returns is stored as the session id that
                     // stageComplete sends back as SessionID, so StageStart must succeed before
                     // StageComplete is called; the cast to int truncates any id above
-                    // int.MaxValue.
-                    Client.sessionID = (int)musicID;
+                    // int.MaxValue. On failure Client.sessionID is left from the previous stage.
+                    Client.sessionID = (int)response.musicID;
                 }
                 if (callback != null)
                 {
@@ -83,7 +79,7 @@ namespace com.quaretra.project.client.command
             (NetworkHandler handle) =>
             {
                 List<RecentProvide> stageRewardList = null;
-                int gifthpValue = 0;
+                int giftHeadphone = 0;
 
                 if (handle.isSucceed)
                 {
@@ -112,7 +108,7 @@ namespace com.quaretra.project.client.command
                                 // null tag would throw here.
                                 if (reward.tag.Contains("leagueGiftHeadPhone"))
                                 {
-                                    gifthpValue = reward.quantity;
+                                    giftHeadphone = reward.quantity;
                                     break;
                                 }
                             }
@@ -122,7 +118,7 @@ namespace com.quaretra.project.client.command
 
                 if (callback != null)
                 {
-                    callback(handle, stageRewardList, gifthpValue);
+                    callback(handle, stageRewardList, giftHeadphone);
                 }
             },
                 true, "Game", "StageComplete",
@@ -157,9 +153,9 @@ namespace com.quaretra.project.client.command
                     {
                         JObject from = (JObject)handle.response.result;
                         Hashtable result = from.ToObject<Hashtable>();
-                        JArray info = (JArray)result["TutorialCompleteList"];
+                        JArray completeList = (JArray)result["TutorialCompleteList"];
                         // A missing TutorialCompleteList key gives a null JArray and throws.
-                        list = info.ToObject<List<RecentProvide>>();
+                        list = completeList.ToObject<List<RecentProvide>>();
                     }
                 }
                 if (callback != null)
@@ -185,12 +181,12 @@ namespace com.quaretra.project.client.command
             (NetworkHandler handle) =>
             {
                 Challenge result = null;
-                Record[] info = null;
+                Record[] records = null;
                 if (handle.isSucceed)
                 {
                     JObject from = (JObject)handle.response.result;
                     StageStatusResponse response = from.ToObject<StageStatusResponse>();
-                    info = response.musicList;
+                    records = response.musicList;
                     // A musicID of 0 or below is treated as no active challenge, so the callback
                     // gets null; this assumes challenge itself is never null in a successful
                     // response.
@@ -199,7 +195,7 @@ namespace com.quaretra.project.client.command
                         result = response.challenge;
                     }
                     // Records are stored keyed by musicID even when there is no active challenge.
-                    Storage<short, Record>.Open(info,
+                    Storage<short, Record>.Open(records,
                     delegate (Record v)
                     {
                         return v.musicID;
