@@ -114,13 +114,13 @@ namespace com.quaretra.project.app.control.contents
 					List<Data> datas = new List<Data>();
 					// The loop scans every event, which costs O(n) per call. An exception from a
 					// single entry is logged and that entry is skipped.
-					foreach (var model in Map)
+					foreach (var pair in Map)
 					{
 						try
 						{
-							if (model.Value.DiamondStoreCode == diamondCode)
+							if (pair.Value.DiamondStoreCode == diamondCode)
 							{
-								datas.Add(model.Value);
+								datas.Add(pair.Value);
 							}
 						}
 						catch (Exception exception)

@@ -59,9 +59,9 @@ namespace com.quaretra.project.app.control.contents
 				var pair = iter.Value;
 				iter = iter.Next;
 
-				var helpMap = new Data( pair.Value );
+				var data = new Data( pair.Value );
 				// A duplicate storage key throws here while IsOpened is already true.
-				Map.Add( pair.Key, helpMap );
+				Map.Add( pair.Key, data );
 			}
 		}
 

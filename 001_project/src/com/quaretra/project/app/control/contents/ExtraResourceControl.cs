@@ -59,8 +59,8 @@ namespace com.quaretra.project.app.control.contents
 				var pair = iter.Value;
 				iter = iter.Next;
 
-				var helpMap = new Data( pair.Value );
-				Map.Add( pair.Key, helpMap );
+				var data = new Data( pair.Value );
+				Map.Add( pair.Key, data );
 			}
 		}
 
@@ -156,7 +156,7 @@ namespace com.quaretra.project.app.control.contents
 					{
 						if( true == IsIcon )
 						{
-							File = AssetPathControl.PATH_FOLDER_IMAGE_ICON.ToString();
+							File = AssetPathControl.PATH_FOLDER_IMAGE_ICON;
 
 							// Icons replace the lazily built path with an image path and register
 							// it for download.
@@ -206,7 +206,7 @@ namespace com.quaretra.project.app.control.contents
 						{
 							// The path is built once from the URL and File, with the URL's query
 							// text passed as the third argument.
-							downloadPath = new DownloadPath( Url, File, global::Ext.String.UriQuery.ExtractQueryText( Url ), true );
+							downloadPath = new DownloadPath( Url, File, Ext.String.UriQuery.ExtractQueryText( Url ), true );
 						}
 						return downloadPath;
 					}

@@ -94,24 +94,24 @@ namespace com.quaretra.project.app.control.contents
 			Map = new Dictionary<short, Data>( Storage<short, GroupData>.Count );
 
 			// Map is still empty at this point, so this capacity is always 0.
-			var events = new List<EmblemInfo>( Map.Count );
+			var emblems = new List<EmblemInfo>( Map.Count );
 			var iter = Storage<short, GroupData>.First;
 			while( null != iter )
 			{
 				var pair = iter.Value;
 				iter = iter.Next;
 
-				var helpMap = new Data( pair.Value );
-				Map.Add( pair.Key, helpMap );
+				var data = new Data( pair.Value );
+				Map.Add( pair.Key, data );
 
 				// Only groups that have an emblem index and a resolvable image path take part in
 				// the emblem version check.
-				if( true == helpMap.EmblemIndex.HasValue )
+				if( true == data.EmblemIndex.HasValue )
 				{
-					var downloadPath = helpMap.EmblemImagePath;
+					var downloadPath = data.EmblemImagePath;
 					if( null != downloadPath )
 					{
-						events.Add( new EmblemInfo( helpMap.EmblemBuiltInResId, helpMap.Code, helpMap.EmblemIndex.Value, downloadPath.Url() ) );
+						emblems.Add( new EmblemInfo( data.EmblemBuiltInResId, data.Code, data.EmblemIndex.Value, downloadPath.Url() ) );
 					}
 				}
 			}
@@ -121,7 +121,7 @@ namespace com.quaretra.project.app.control.contents
 
 			// 목록에 존재하는 엠블럼들의 최신 버전 확인
 			IsDone = false;
-			EmblemInfo.UpdateNewEmblems( new CancellableSignal( command_IsCancelled ), WWWFile.ReadVersion( WWWFile.MakeVersionPath( AssetPathControl.PATH_FILE_ASSET_GROUP ) ), events, command_OnDone );
+			EmblemInfo.UpdateNewEmblems( new CancellableSignal( command_IsCancelled ), WWWFile.ReadVersion( WWWFile.MakeVersionPath( AssetPathControl.PATH_FILE_ASSET_GROUP ) ), emblems, command_OnDone );
 		}
 
 		/// <summary>
@@ -165,8 +165,7 @@ namespace com.quaretra.project.app.control.contents
 				{
 					try
 					{
-						var scheduleData = iter.Current.Value;
-						list.Add( scheduleData );
+						list.Add( iter.Current.Value );
 					}
 					catch( Exception exception ) { Debug.LogWarning( exception ); }
 				}
@@ -233,19 +232,19 @@ namespace com.quaretra.project.app.control.contents
 				Summary = new FastValueArray<PositionType>( MemberCount );
 				// ArtistControl must already be open before GroupControl.Open runs, because every
 				// Data scans ArtistControl.Map.
-				foreach( var pair in ArtistControl.Map.Values )
+				foreach( var artist in ArtistControl.Map.Values )
 				{
-					if( Code == pair.GroupCode )
+					if( Code == artist.GroupCode )
 					{
-						ArtistList[pair.Index] = ArtistControl.Find( pair.Code );
+						ArtistList[artist.Index] = ArtistControl.Find( artist.Code );
 
-						if( pair.Position.HasValue )
+						if( artist.Position.HasValue )
 						{
 							// Each position is recorded once, so SummaryCount counts distinct
 							// positions rather than members.
-							if( false == Summary.Contains( pair.Position.Value ) )
+							if( false == Summary.Contains( artist.Position.Value ) )
 							{
-								Summary.Add( pair.Position.Value );
+								Summary.Add( artist.Position.Value );
 							}
 						}
 					}

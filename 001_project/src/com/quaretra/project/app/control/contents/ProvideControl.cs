@@ -90,15 +90,15 @@ namespace com.quaretra.project.app.control.contents
 				private static void ExtractCardSheet (LinkedList<CardRaw> list, CardRaw raw)
 				{
 						var firstNode = list.First;
-						var equalArtistCodeCardItems = new List<InventoryControl.CardItem> ();
+						var mergedCardItems = new List<InventoryControl.CardItem> ();
 						if (firstNode != null) {
-								equalArtistCodeCardItems.AddRange (firstNode.Value.CardItems);
+								mergedCardItems.AddRange (firstNode.Value.CardItems);
 						} else {
 								//아직 없다면 먼저 만들고
 								list.AddFirst (raw);
 						}
-						equalArtistCodeCardItems.AddRange (raw.CardItems);
-						list.First.Value.CardItems = equalArtistCodeCardItems.ToArray ();
+						mergedCardItems.AddRange (raw.CardItems);
+						list.First.Value.CardItems = mergedCardItems.ToArray ();
 				}
 
 				// 카드 보관함 증가
@@ -233,8 +233,8 @@ namespace com.quaretra.project.app.control.contents
 								var cards = provide.ToCard ();
 								if (cards != null) {
 										var itemList = new List<InventoryControl.CardItem> (cards.Count);
-										foreach (var t in cards) {
-												var item = new InventoryControl.CardItem (t);
+										foreach (var card in cards) {
+												var item = new InventoryControl.CardItem (card);
 												if (item != null) {
 														item.IsNew = true;
 														itemList.Add (item);
@@ -456,9 +456,9 @@ namespace com.quaretra.project.app.control.contents
 				public static void AddRewards (List<Data> dataList, string tag = "")
 				{
 						if (dataList != null) {
-								foreach (var t in dataList) {
-										if (string.IsNullOrEmpty (tag) || t.Tag == tag) {
-												AddReward (t, tag);
+								foreach (var data in dataList) {
+										if (string.IsNullOrEmpty (tag) || data.Tag == tag) {
+												AddReward (data, tag);
 										}
 								}
 						}
@@ -659,8 +659,7 @@ namespace com.quaretra.project.app.control.contents
 						var raw = node.Value;
 						var fileList = new List<WWWFile.DownloadPath> ();
 						var cardParams = new List<CardLargeView.Params> ();
-						foreach (var t in raw.CardItems) {
-								var card = t;
+						foreach (var card in raw.CardItems) {
 								card.ExtractLargeImagePath (fileList);
 								cardParams.Add (ViewControl.GetLargeCardViewData (card));
 						}
@@ -844,19 +843,19 @@ namespace com.quaretra.project.app.control.contents
 										}
 								}
 						}
-						var ItemCardIds = new List<InventoryControl.CardItem> ();
+						var betterCards = new List<InventoryControl.CardItem> ();
 						for (int idx = 0, len = pickupSameList.Count; idx < len; ++idx) {
 								var item = pickupSameList [idx];
 								if (InventoryControl.IsBetterCard (item)) {
-										ItemCardIds.Add (item);
+										betterCards.Add (item);
 								}
 						}
 
 						// With no candidate, the callback runs at once and no loading indicator is
 						// shown.
-						if (0 < ItemCardIds.Count) {
+						if (0 < betterCards.Count) {
 								LoadingIndicator.Active ();
-								InventoryControl.MulitEquip (ItemCardIds.ToArray (), result => {
+								InventoryControl.MulitEquip (betterCards.ToArray (), result => {
 										LoadingIndicator.Complete ();
 										if (callback != null) {
 												callback ();
@@ -1038,34 +1037,34 @@ namespace com.quaretra.project.app.control.contents
 				// 모든 정보 리스트
 				public class Data
 				{
-						private client.model.account.RecentProvide Account;
+						private client.model.account.RecentProvide recentProvide;
 
-						public Data (client.model.account.RecentProvide account)
+						public Data (client.model.account.RecentProvide recentProvide)
 						{
-								this.Account = account;
+								this.recentProvide = recentProvide;
 						}
 
 						public string Tag {
 								get {
-										return Account.tag;
+										return recentProvide.tag;
 								}
 						}
 
 						public ItemCategory ItemType {
 								get {
-										return Account.item;
+										return recentProvide.item;
 								}
 						}
 
 						public int Quantity {
 								get {
-										return Account.quantity;
+										return recentProvide.quantity;
 								}
 						}
 
 						public JArray Context {
 								get {
-										return Account.context;
+										return recentProvide.context;
 								}
 						}
 
@@ -1085,7 +1084,7 @@ namespace com.quaretra.project.app.control.contents
 						/// </summary>
 						public override string ToString ()
 						{
-								return JsonConvert.SerializeObject (this, Formatting.Indented).ToString ();
+								return JsonConvert.SerializeObject (this, Formatting.Indented);
 						}
 				}
 				//카드만

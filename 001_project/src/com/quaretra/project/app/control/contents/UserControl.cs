@@ -237,7 +237,6 @@ namespace com.quaretra.project.app.control.contents
         private static IEnumerator OnUpdateMyEffects(CancellableSignal signal, Action<UPDATE_MY_EFFECT_RESULT, List<ProvideControl.Data>> callback)
         {
             List<ProvideControl.Data> provideList = null;
-            UPDATE_MY_EFFECT_RESULT ret = UPDATE_MY_EFFECT_RESULT.Ok;
 
             yield return null;
             
@@ -288,7 +287,6 @@ namespace com.quaretra.project.app.control.contents
                     }
                     else
                     {
-                        var code = handle.code;
                         if (null != callback) callback(API_RESULT.Except);
                     }
                 }, language);
@@ -340,7 +338,6 @@ namespace com.quaretra.project.app.control.contents
                     }
                     else
                     {
-                        var code = handle.code;
                         if (null != callback) callback(API_RESULT.Except);
                     }
                 }, artist.Code);
