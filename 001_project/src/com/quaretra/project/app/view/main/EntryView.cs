@@ -62,7 +62,7 @@ namespace com.quaretra.project.app.view.main
                 // instance.
                 if(!this.fenmevan.animation.isPlaying && !this.isDoneFenmevan)
                 {
-                    this.DoEvent<int>((int)EVENT.DoneFenmevan, null);
+                    this.DoEvent<EVENT>(EVENT.DoneFenmevan, null);
                     this.isDoneFenmevan = true;
 
                     this.fenmevan.AnimationPlayAndShow(false, true);
@@ -73,7 +73,7 @@ namespace com.quaretra.project.app.view.main
             {
                 if (!this.partner.animation.isPlaying)
                 {
-                    this.DoEvent<int>((int)EVENT.DonePartner, null);
+                    this.DoEvent<EVENT>(EVENT.DonePartner, null);
 
                     // Same call Play uses to stop a logo, made right after DonePartner is raised.
                     this.partner.AnimationPlayAndShow(false, true);

@@ -170,7 +170,7 @@ namespace com.quaretra.project.app.view.scene
             this.btnBack.gameObject.SetActive(true);
         }
 
-        public void SetOthers(WWWFile.DownloadPath path, string text, string nicname)
+        public void SetOthers(WWWFile.DownloadPath path, string text, string nickname)
         {
             // Another player's book disables the inventory button. Nothing in this class enables
             // it again.
@@ -178,7 +178,7 @@ namespace com.quaretra.project.app.view.scene
 
             this.othersProfile.UpdateFace(path);
             // text is a format string where {0} is the nickname.
-            this.othersNickname.text = string.Format(text, nicname);
+            this.othersNickname.text = string.Format(text, nickname);
 
             // Text is always set. Repositioning happens only when both objects are assigned.
             if (this.othersProfileBase && this.othersNickname)
@@ -195,10 +195,10 @@ namespace com.quaretra.project.app.view.scene
 
                 // posA places the profile and posB the nickname, with othersPaddingWidth between
                 // them.
-                UIExtension.CenterPositionAB v = this.othersProfileBase.rectTransform.CalculateCenterLeftRight(this.othersNickname.rectTransform, this.othersPaddingWidth);
+                UIExtension.CenterPositionAB positions = this.othersProfileBase.rectTransform.CalculateCenterLeftRight(this.othersNickname.rectTransform, this.othersPaddingWidth);
 
-                this.othersProfileBase.transform.SetLocalPositionX(v.posA);
-                this.othersNickname.transform.SetLocalPositionX(v.posB);
+                this.othersProfileBase.transform.SetLocalPositionX(positions.posA);
+                this.othersNickname.transform.SetLocalPositionX(positions.posB);
             }
         }
 
@@ -224,12 +224,12 @@ namespace com.quaretra.project.app.view.scene
                     csf.SetLayoutVertical();
                 }
 
-                UIExtension.CenterPositionAB v = this.bestStatusBase.rectTransform.CalculateCenterLeftRight(rt, this.bestPaddingWidth);
+                UIExtension.CenterPositionAB positions = this.bestStatusBase.rectTransform.CalculateCenterLeftRight(rt, this.bestPaddingWidth);
 
-                this.bestStatusBase.transform.SetLocalPositionX(v.posA);
-                this.bestHeader.transform.SetLocalPositionX(v.posB);
+                this.bestStatusBase.transform.SetLocalPositionX(positions.posA);
+                this.bestHeader.transform.SetLocalPositionX(positions.posB);
                 // Both texts get the same x so they stay aligned with each other.
-                this.bestGroupName.transform.SetLocalPositionX(v.posB);
+                this.bestGroupName.transform.SetLocalPositionX(positions.posB);
             }
         }
 
@@ -251,10 +251,10 @@ namespace com.quaretra.project.app.view.scene
                     csf.SetLayoutVertical();
                 }
 
-                UIExtension.CenterPositionAB v = this.collectionIcon.rectTransform.CalculateCenterLeftRight(this.collectionCount.rectTransform, this.collectionPaddingWidth);
+                UIExtension.CenterPositionAB positions = this.collectionIcon.rectTransform.CalculateCenterLeftRight(this.collectionCount.rectTransform, this.collectionPaddingWidth);
 
-                this.collectionIcon.transform.SetLocalPositionX(v.posA);
-                this.collectionCount.transform.SetLocalPositionX(v.posB);
+                this.collectionIcon.transform.SetLocalPositionX(positions.posA);
+                this.collectionCount.transform.SetLocalPositionX(positions.posB);
             }
         }
     }

@@ -94,19 +94,19 @@ namespace com.quaretra.project.app.view.scene
         }
         #endregion
 
-        public void SetData(List<Texture2D> pathArray)
+        public void SetData(List<Texture2D> textures)
         {
             // A null or empty list leaves the current pages unchanged.
-            if (pathArray == default(List<Texture2D>) || pathArray.Count <= 0)
+            if (textures == null || textures.Count <= 0)
             {
                 return;
             }
 
             this.dataList.Clear();
 
-            for (int i = 0; i < pathArray.Count; i++)
+            for (int i = 0; i < textures.Count; i++)
             {
-                this.dataList.Add(pathArray[i]);
+                this.dataList.Add(textures[i]);
             }
 
             // Every new data set starts at the first page.
@@ -192,7 +192,7 @@ namespace com.quaretra.project.app.view.scene
         #region System - Event
         public void OnBack(GameObject go)
         {
-            this.DoEvent<int>((int)com.quaretra.project.app.control.based.SYSTEM_EVENT.Back, go);
+            this.DoEvent<com.quaretra.project.app.control.based.SYSTEM_EVENT>(com.quaretra.project.app.control.based.SYSTEM_EVENT.Back, go);
         }
         #endregion
     }

@@ -213,12 +213,12 @@ namespace com.quaretra.project.app.view.sub
 
             // The handler runs repeatedly, returns while the clip still plays, and stops its own
             // wait once it ends.
-            Wait.ActiveWithProgress(100000000f, true, delegate(Wait.Data h)
+            Wait.ActiveWithProgress(100000000f, true, delegate(Wait.Data countWait)
             {
                 if (topView.headphoneAnim.Ani.isPlaying)
                     return;
 
-                Wait.Stop(h);
+                Wait.Stop(countWait);
 
                 // The new value appears only after the count clip, so it changes together with the
                 // minus clip.
@@ -228,12 +228,12 @@ namespace com.quaretra.project.app.view.sub
 
                 topView.headphoneAnim.Ani.ForcePlay(true);
 
-                Wait.ActiveWithProgress(100000000f, true, delegate(Wait.Data h2)
+                Wait.ActiveWithProgress(100000000f, true, delegate(Wait.Data minusWait)
                 {
                     if (topView.headphoneAnim.Ani.isPlaying)
                         return;
 
-                    Wait.Stop(h2);
+                    Wait.Stop(minusWait);
 
                     if (callback != null)
                         callback();
