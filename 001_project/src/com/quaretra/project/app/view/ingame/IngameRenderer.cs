@@ -1478,7 +1478,7 @@ namespace com.quaretra.project.app.view.ingame
                 jf.Text.AnimationAutoHide();
             }
             this.JudgeCardFxBase.AnimationAutoHide();
-            // Good, Perfect and SuperPerfect are tested by index, so Judges needs at least 4 entries. The
+            // Good to SuperPerfect are tested by index, so Judges needs at least 4 entries. The
             // combo is hidden once none of these three texts is showing.
             if ( !this.Judges[ ( int )IngameView.JUDGEMENT.Good ].Text.gameObject.activeSelf &&
                 !this.Judges[ ( int )IngameView.JUDGEMENT.Perfect ].Text.gameObject.activeSelf &&
