@@ -655,14 +655,7 @@ public class ClientManage : MonoBehaviour
 		if (GUILayout.Button("Refresh Master Names", ButtonOptions))
 		{
 			int version = 0;
-			if (int.TryParse(MasterCheckSelectedVersion, out version) == false)
-			{
-				setCheckMessage("マスタチェック", "不適切な文字列が含まれています。\n\n-> Selected Version", "OK", () =>
-				{
-					NowStep = ManageSteps.UseManage;
-				});
-			}
-			else
+			if (parseSelectedVersion(out version))
 			{
 				NowStep = ManageSteps.Wait;
 				
@@ -692,7 +685,7 @@ public class ClientManage : MonoBehaviour
 							NowStep = ManageSteps.UseManage;
 						});
 					}
-				}, int.Parse(MasterCheckSelectedVersion));
+				}, version);
 			}
 		}
 		
@@ -769,15 +762,25 @@ public class ClientManage : MonoBehaviour
 		}
 	}
 	
+	bool parseSelectedVersion(out int version)
+	{
+		if (int.TryParse(MasterCheckSelectedVersion, out version))
+		{
+			return true;
+		}
+		
+		setCheckMessage("マスタチェック", "不適切な文字列が含まれています。\n\n-> Selected Version", "OK", () =>
+		{
+			NowStep = ManageSteps.UseManage;
+		});
+		return false;
+	}
+	
 	void getMasterData()
 	{
 		int version = 0;
-		if (int.TryParse(MasterCheckSelectedVersion, out version) == false)
+		if (parseSelectedVersion(out version) == false)
 		{
-			setCheckMessage("マスタチェック", "不適切な文字列が含まれています。\n\n-> Selected Version", "OK", () =>
-			{
-				NowStep = ManageSteps.UseManage;
-			});
 			return;
 		}
 		
